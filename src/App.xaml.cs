@@ -3,7 +3,6 @@ using System.Windows;
 using System.Runtime.InteropServices;   //DLLImport
 using System.Diagnostics;               //Process
 using System.Threading;
-using HalApp;
 
 namespace DS60MUApp
 {
@@ -57,6 +56,9 @@ namespace DS60MUApp
         //スタートアップイベントハンドラ（多重起動チェック処理を追加）
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            //Shift-JIS等のコードページを使用可能にする
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
             //ミューテックスオブジェクトを作成
             objMutex = new Mutex(false, "DS60MUPCtool2025Mutex");
 

@@ -83,4 +83,13 @@ namespace DS60MUApp
         public const string DCD_JIS = "J";
 
     }
+
+    /// <summary>
+    /// アンテナポート番号
+    /// </summary>
+    static class IntDefine
+    {
+        public const int ANT_PORT_0 = 0;
+        public const int ANT_PORT_1 = 1;
+    }
 }

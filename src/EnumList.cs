@@ -340,4 +340,17 @@ namespace DS60MUApp
         S3,
         SL,
     }
+    // 処理結果（Com_*の戻り値 0:正常）
+    public enum EmReturn
+    {
+        Success = 0,
+        ERR = 1,
+    }
+    // ログタブの処理モード
+    public enum Emmode_Log_Proc
+    {
+        ClearData = 0,      //ログクリア
+        ReadLogData = 1,    //ログ読込み
+        debug = 2,          //デバッグ（IOLD）
+    }
 }    // namespace

@@ -7,15 +7,13 @@ using System.Xml.Serialization;
 using System.Windows;
 using System.Management;
 
-using DS60MU;
-using DS60MULib;
 
 namespace DS60MUApp
 {
     internal partial class SysPm
     {
         // 接続確認処理
-        public static async Task<bool> Communication_Check()
+        public static async Task<bool> Comm_S_Status_STAT()
         {
             // Returns true only when a status reply was received and parsed. When it returns
             // false, rap is left untouched. In dummy mode it returns true at once, without sending

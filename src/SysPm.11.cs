@@ -15,7 +15,7 @@ namespace DS60MUApp
         /// the controller refuses, no data comes back, the reply does not start with the expected
         /// acknowledge line, or any parsing step throws.
         /// </summary>
-        public static async Task<bool> ReadSetting(int antennaPort)
+        public static async Task<bool> RDWT_OperationSettings_ReadBlock2(int antennaPort)
         {
             var enc = Encoding.GetEncoding("shift_jis");
             var bReturn = true;
@@ -574,7 +574,7 @@ namespace DS60MUApp
 
                 //動的振幅回復設定情報外部信号入力
                 string cmdstr4 = "PCcccc0SCRW" + antennaPort + nCmdMsg.ToString("X4");
-                // Unlike ReadSetting, the second address character here is the port in hex, not a
+                // Unlike RDWT_OperationSettings_ReadBlock2, the second address character here is the port in hex, not a
                 // fixed "0". The acknowledge check on line 526 must use the same form.
                 var cmdstr7 = "::" + stationAntNum.ToString("X") + antennaPort.ToString("X") + "?D2*2000000100H";
                 string cmdstr2 = Communication.CalculateSumCheck(cmdstr7, 3, cmdstr7.Length);

@@ -1,5 +1,4 @@
-using DS60MUApp.DS60MUComm;
-using DS60MUApp.Views;
+using DS60MUComm;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

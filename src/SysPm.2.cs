@@ -14,8 +14,6 @@ using System.Windows.Threading;
 
 
 using DS60MUComm;
-using DS60MUCommCnt;
-using SERIAL_INFO = DS60MUComm.ComInfo.SERIAL_INFO;
 
 #pragma warning disable 1591
 

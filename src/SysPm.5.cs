@@ -1262,7 +1262,7 @@ namespace DS60MUApp
             {
                 appif.Wires422 = str.Wires422;              //422 ::= two wire 0 / 4 wire 1
             }
-            if ((appif.TR422 != EmTerminationResistance.Open) && (appif.TR422 != EmTerminationResistance.Terminated))
+            if ((appif.TR422 != EmTerminationResistance.NotTerminated) && (appif.TR422 != EmTerminationResistance.Terminated))
             {
                 appif.TR422 = str.TR422;                    //422 ::= ターミナゼーション OFF 0 / ON 1
             }

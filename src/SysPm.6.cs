@@ -14,50 +14,13 @@ using System.Xml.Serialization;
 using System.IO.Ports;
 using System.Xaml;
 #region
-using DS60MUApp.CS;
 using DS60MUComm;
-using DS60MUControl;
 #endregion
 
 namespace DS60MUApp
 {
-    internal class SysPm
+    internal partial class SysPm
     {
-        //USB情報
-        public const string strUSBVendorID = "04DD";
-        public const string strUSBProductID = "A020";
-        //各種操作に関わる変数 
-
-        //ダミー簡易テスト有効化
-        public static bool bDmyEnable = false;
-
-        //アプリケーションウィンドウ
-        public static MainWindow mainWin;
-        //接続中のインターフェース 0x00 USB, 0x01 RS232C, 0x02 RS422, 0x03 TCP(IPv4), 0x04 TCP(IPv6)
-        public static EmConnect NowIF = EmConnect.None;
-        //接続中の局No
-        public static int NowStationNo = 0;
-        //接続してるかどうか
-        public static bool bConnected = false;
-        //USB VCPのCOM namberリスト
-        public static byte[] USBComList = new byte[50];
-        //ユーザのCOM namberリスト
-        public static byte[] ComList = new byte[50];
-        //USB　VCPのポート数
-        public static int MaxUSBCom;
-        //ユーザのCOM（USB VCPのCOMポート数\を除く）
-        public static int MaxCom;
-        //Mainウインドウタイトル文字列
-        public static string strMainTitle;
-        //設定画面入力値のバッファ
-        public static AppInfo ap = new AppInfo();
-        //リンク変数用バッファ
-        public static AppInfo orig = new AppInfo();
-        public static AppInfo rap = new AppInfo();
-        //データ保存用ファイル名
-        public static string APP_INFO_XML = Directory.GetCurrentDirectory() + @"\DS-60MU_PCTool.ini";
-        //ログ
-        public static Log.LogCS log = new Log.LogCS();
 
         /// <summary>
         /// メモリの実体のコンテンツをコピー関
@@ -310,7 +273,7 @@ namespace DS60MUApp
                 if (!b) log.WriteLine("D,Pm4SettingCompare false IPv4 or IPv6");
             }
             //その他アンテナタブ
-            if (emType == EmTabType.ANTENNA)
+            if (emType == EmTabType.ANT)
             {
                 // Operating mode and compatibility interface are compared here as part of the
                 // antenna tab, even though the log text above mentions OPMode under HOST.
@@ -826,7 +789,7 @@ namespace DS60MUApp
                 // The default message is replaced in a fixed order: the serial compatibility flag
                 // overrides the Ethernet flag when both are set. RS-422 is chosen only when rap's
                 // interface is RS422, and every other value gives the RS-232C text.
-                if (rap.wCMPTIF == EmSerialCompType.RS422)
+                if (rap.wCMPTIF == EmCMPTIF.RS422)
                 {
                     ret = Properties.Resources.CompatibilityModeRS422Disabled;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Text;
 using System.Windows.Controls;
-using RFCOMMLibrary;
 using DS60MUComm;
 using DS60MUApp.DIALOG;
 using DS60MUApp.CTL_ConnectMenu;

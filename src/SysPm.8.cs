@@ -225,7 +225,7 @@ namespace DS60MUApp
         /// </summary>
         public static void Pm2UI_MainOther()
         {
-            DS60MUApp.CTL_Setting.UserControl_CommandByteTimeout uclTim = mainWin.page_MainMenu.CTL_OtherSettings.CTL_OtherSetting1;
+            DS60MUApp.CTL_Setting.UserControl_CommandBytesTimeOut uclTim = mainWin.page_MainMenu.CTL_OtherSettings.CTL_OtherSetting1;
             // Any non-zero timeout is shown as "1", so the combo only tells whether a timeout is
             // set. The actual value is not shown here.
             uclTim.comboBoxTime.SelectedValue = (ap.wCommandByteTimeout != 0 ? "1" : "0");

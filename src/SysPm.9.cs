@@ -23,7 +23,7 @@ namespace DS60MUApp
         public static bool bDBGLog = false;
         public static bool bNoLogKeepAlive = false;
         public static bool bAllInitEnd = false;
-        public static MainWindow mainWin = null;
+        public static MainWindow mainWin;
         public static bool bExtentionMode = false;
         public static bool bMainMenu = false;
         public static EmConnect NowIF = EmConnect.None;

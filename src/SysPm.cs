@@ -111,7 +111,7 @@ namespace DS60MUApp
         //  処理概要   汎用おくるくん
         //  注記       コマンドにCKSU\rまで含んでいること文字列であること。
         //-------------------------------------------------------------------------
-        private async static Task<int> WrcWriteAndCkResponse(string strCommand, bool bNeedRebootFlgSet)
+        private async static Task<int> WrcWriteAndCkResponse(string strCommand, bool bNeedRebootFlgSet = true)
         {
             Encoding enc = Encoding.GetEncoding("shift_jis");
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using DS60MUApp.CTL_Setting;
-using DS60MUApp.Util;
 
 namespace DS60MUApp
 {

@@ -3992,9 +3992,9 @@ namespace DS60MUApp
 
             if (b_enable)
             {
-                // In compound operation mode, only the compatibility interface that matches the
+                // In compatibility mode, only the compatibility interface that matches the
                 // current link (or USB) can use the panel.
-                if (SysPm.rap.wOpeMode == EmOpeMode.COMPOUND)
+                if (SysPm.rap.wOpeMode == EmOpeMode.CompatibilityMode)
                 {
                     IsCompatibilityModeEnabled = false;
 
@@ -4621,7 +4621,7 @@ namespace DS60MUApp
                     }
                 }
 
-                if (!SysPm.IsPasteValid(clipboardTextSource, Base))
+                if (!SysPm.IsPasteValid(clipboardTextSource, (SysPm.EmPasteFilter)Base))
                 {
                     e.CancelCommand();
                 }

@@ -1,4 +1,3 @@
-using HalApp;
 using System;
 using System.Windows;
 using System.Windows.Controls;

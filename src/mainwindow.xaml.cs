@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
 using DS60MUComm;
-using DS60MUApp.ChangeLanguageApp;
 
 namespace DS60MUApp
 {

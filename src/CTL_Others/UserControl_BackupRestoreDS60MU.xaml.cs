@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 
-using DS60MUApp.class_Utilitty;
 using DS60MUComm;
 using DS60MUApp.Properties;
 

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DS60MUComm.Ctl_GlobalClass;
 
 namespace DS60MUApp.CTL_Others
 {
@@ -80,9 +79,9 @@ namespace DS60MUApp.CTL_Others
 				return;
 			}
 			UserControl_BackupRestoreDS8PK.IsCBX1Valid = this.Rule.Validate("TagBackupRestore", this.CBX1.SelectedValue.ToString());
-			// When command or response mode is not ASCII, the antenna checks are skipped. A notice
+			// When the command method is not on-demand or the response method is not automatic, the antenna checks are skipped. A notice
 			// is shown only if the control is visible.
-			if (SysPm.rap.wComMeth != EmRESSet.ASCII || SysPm.rap.wRespMeth != EmRESSet.ASCII)
+			if (SysPm.rap.wComMeth != EmComMeth.OnDemandExecutionMethod || SysPm.rap.wRespMeth != EmResponseMethod.AutoResponseMethod)
 			{
 				this.LBL_ModeErr.Visibility = Visibility.Collapsed;
 				if (base.IsVisible)
@@ -96,7 +95,7 @@ namespace DS60MUApp.CTL_Others
 			string b = this.CBX1.SelectedValue.ToString();
 			if (b != null && b == "1")
 			{
-				if (SysPm.rap.rbANTCN1 == EmANTCN.Disable || SysPm.rap.rbANTCN1 == EmANTCN.UHF)
+				if (SysPm.rap.rbANTCN1 == EmANTCN.NoConnection || SysPm.rap.rbANTCN1 == EmANTCN.UHF)
 				{
 					this.LBL_ModeErr.Content = Properties.Resources.CheckAntennaError;
 					this.LBL_ModeErr.Visibility = Visibility.Visible;
@@ -113,7 +112,7 @@ namespace DS60MUApp.CTL_Others
 			}
 			else
 			{
-				if (SysPm.rap.rbANTCN0 == EmANTCN.Disable || SysPm.rap.rbANTCN0 == EmANTCN.UHF)
+				if (SysPm.rap.rbANTCN0 == EmANTCN.NoConnection || SysPm.rap.rbANTCN0 == EmANTCN.UHF)
 				{
 					this.LBL_ModeErr.Content = Properties.Resources.CheckAntennaError;
 					this.LBL_ModeErr.Visibility = Visibility.Visible;

@@ -13,7 +13,6 @@ using System.Threading;
 using System.IO.Ports;
 using DS60MUApp;
 using DS60MUComm;
-using static DS60MUApp.MainWindow_Event;
 
 namespace DS60MUApp.CTL_Others
 {

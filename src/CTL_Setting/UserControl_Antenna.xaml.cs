@@ -482,7 +482,7 @@ namespace DS60MUApp.CTL_Setting
                     }
                     stSTring += "uhf_com_config0.terminator=";
                     EmTerminationResistance emTR = SysPm.rap.sTRAnt0;
-                    if (emTR == EmTerminationResistance.TerminationResistanceActive)
+                    if (emTR == EmTerminationResistance.Terminated)
                     {
                         stSTring += "TERMINATOR_ENABLE,";
                     }
@@ -562,7 +562,7 @@ namespace DS60MUApp.CTL_Setting
                     }
                     stSTring += "uhf_com_config1.terminator=";
                     EmTerminationResistance emTR = SysPm.rap.sTRAnt1;
-                    if (emTR == EmTerminationResistance.TerminationResistanceActive)
+                    if (emTR == EmTerminationResistance.Terminated)
                     {
                         stSTring += "TERMINATOR_ENABLE,";
                     }
@@ -756,7 +756,7 @@ namespace DS60MUApp.CTL_Setting
                         }
                         stSTring += "uhf_com_config0.terminator=";
                         EmTerminationResistance emTR = tmTR;
-                        if (emTR == EmTerminationResistance.TerminationResistanceActive)
+                        if (emTR == EmTerminationResistance.Terminated)
                         {
                             stSTring += "TERMINATOR_ENABLE,";
                         }
@@ -836,7 +836,7 @@ namespace DS60MUApp.CTL_Setting
                         }
                         stSTring += "uhf_com_config1.terminator=";
                         EmTerminationResistance emTR = tmTR;
-                        if (emTR == EmTerminationResistance.TerminationResistanceActive)
+                        if (emTR == EmTerminationResistance.Terminated)
                         {
                             stSTring += "TERMINATOR_ENABLE,";
                         }

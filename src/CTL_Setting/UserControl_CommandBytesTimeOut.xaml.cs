@@ -25,7 +25,7 @@ namespace DS60MUApp.CTL_Setting
         {
             SysPm.log.WriteLine("E,The read button was pressed to retrieve the TimeOut settings from the device.");
 
-            byte[] data = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
+            string data = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
             // A reply of one byte or less ends the read with the UI and bkap unchanged.
             if (data.Length <= 1) return;
 

@@ -1,4 +1,3 @@
-using DS60MUApp.CTL_HostCommSettings;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -771,7 +770,7 @@ namespace DS60MUApp.CTL_Setting
             SysPm.log.WriteLine("E,The read button was pressed to retrieve the AntennaBase settings from the device.");
 
             //  read
-            byte[] rcvData = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
+            string rcvData = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
             if (rcvData.Length <= 1)
             {
                 return; //error

@@ -16,7 +16,7 @@ namespace DS60MUApp.CTL_Setting
 			SysPm.log.WriteLine("E,The read button was pressed to retrieve the IOSetting settings from the device.");
 
 			// 機器と接続してデータを読み出し
-			byte[] rcv_byte = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
+			string rcv_byte = await SysPm.ReadSettingFromDevice(true, EmRDC.ALL, "");
 			// A reply of one byte or less counts as a failed read, so the UI and the backup copy
 			// keep their earlier values.
 			if (rcv_byte.Length <= 1)

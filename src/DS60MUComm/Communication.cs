@@ -636,7 +636,7 @@ namespace DS60MUComm
                 }
                 else
                 {
-                    if(SysPm.rap.wOpeMode == EmOpeMode.Compatibility)
+                    if(SysPm.rap.wOpeMode == EmOpeMode.CompatibilityMode)
                     {
                         if (SysPm.NowIF == EmConnect.IPv4 || SysPm.NowIF == EmConnect.IPv6)
                         {
@@ -647,7 +647,7 @@ namespace DS60MUComm
                             SysPm.log.WriteLine(string.Format("E,Comm {0} cannot use on CompatibilityMode.", str_ComIF));
                             bEtherCompati = true;
                         }
-                        if ((SysPm.rap.wCMPTIF != EmCMPTIF.RS232) && (SysPm.NowIF == EmConnect.RS232C) || 
+                        if ((SysPm.rap.wCMPTIF != EmCMPTIF.RS232C) && (SysPm.NowIF == EmConnect.RS232C) || 
                         ((SysPm.rap.wCMPTIF != EmCMPTIF.RS422) && (SysPm.NowIF == EmConnect.RS422)))
                         {
                             b_res = false;
