@@ -853,9 +853,11 @@ namespace DS60MUApp
 
                 string[] retOutBuf = strDeviceModel.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
-                // The first line after the wrapper has to be exactly "::00$7C". The data is taken
-                // from the second line.
-                if (retOutBuf[0] == "::00$7C")
+                // The first line after the wrapper has to be the acknowledge "::" + station in hex
+                // + "0$" plus its checksum. The data is taken from the second line.
+                string ack = "::" + iStn.ToString("X") + "0$";
+                ack += Communication.CalculateSumCheck(ack, 3, ack.Length);
+                if (retOutBuf[0] == ack)
                 {
                     // 16 characters starting at offset 18: the first 8 are the name and the next 8
                     // are the version, each passed through binary2String.
@@ -954,7 +956,10 @@ namespace DS60MUApp
 
                 string[] retOutBuf = strDeviceModel.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (retOutBuf[0] == "::00$7C")
+                // 応答(受付)は要求と同じ局番で返る
+                string ack = "::" + iStn.ToString("X") + "0$";
+                ack += Communication.CalculateSumCheck(ack, 3, ack.Length);
+                if (retOutBuf[0] == ack)
                 {
                     // Seven two-digit fields, 14 characters, starting at offset 18.
                     strDeviceModel = retOutBuf[1].Substring(18, 7 * 2);
