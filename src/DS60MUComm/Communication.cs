@@ -1690,6 +1690,8 @@ namespace DS60MUComm
             Array.Copy(Byte_RetData, bRet, byteRecv);
             return bRet;
         }
+        // ダミーのログ読出し位置（LGSで先頭に戻る）
+        private static int iDummyLogNo = 0;
         public static byte[] Comm_Accsess_Dummy(byte[] Byte_data)
         {
             string str_Datagram = "";
@@ -1916,16 +1918,26 @@ namespace DS60MUComm
                                         break;
 
                                     case ("LGS"):
+                                        iDummyLogNo = 0;
                                         str_Datagram = "PC00130RLGS0000080354\r";
                                         break;
                                     case ("LOG"):
-                                        //データの取得指定
-                                        string str_sKeyarrayNo = System.Convert.ToChar(Byte_data[11]).ToString() +
-                                                                 System.Convert.ToChar(Byte_data[12]).ToString() +
-                                                                 System.Convert.ToChar(Byte_data[13]).ToString() +
-                                                                 System.Convert.ToChar(Byte_data[14]).ToString();
+                                    case ("LRN"):
+                                        //データの取得指定（LRNはLGS以降の次のデータ）
+                                        int iKeyNo;
+                                        if (str_dst == "LRN")
+                                        {
+                                            iKeyNo = iDummyLogNo++;
+                                        }
+                                        else
+                                        {
+                                            string str_sKeyarrayNo = System.Convert.ToChar(Byte_data[11]).ToString() +
+                                                                     System.Convert.ToChar(Byte_data[12]).ToString() +
+                                                                     System.Convert.ToChar(Byte_data[13]).ToString() +
+                                                                     System.Convert.ToChar(Byte_data[14]).ToString();
 
-                                        int iKeyNo = int.Parse(str_sKeyarrayNo);
+                                            iKeyNo = int.Parse(str_sKeyarrayNo);
+                                        }
 
                                         switch (iKeyNo)
                                         {
@@ -1960,11 +1972,19 @@ namespace DS60MUComm
                                         if (iKeyNo < 8)
                                         {
                                             str_Datagram = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(str_Datagram));
+                                        }
+                                        if (str_dst == "LRN")
+                                        {
+                                            // LRNはデータの前に終了フラグ（0:データあり、1:データなし）
+                                            str_Datagram = (iKeyNo < 8) ? "0" + str_Datagram : "1";
+                                        }
+                                        if (iKeyNo < 8 || str_dst == "LRN")
+                                        {
                                             //DataRespose総文字数は4桁の16進のデータであらわすこと。
                                             int i_LogRspLength = str_Datagram.Length + 15;
                                             string str_LogRspLength = string.Format("{0:X}", i_LogRspLength);
                                             str_LogRspLength = str_LogRspLength.PadLeft(4, '0');// i.e 00CC
-                                            str_Datagram = "PC" + str_LogRspLength + "0RLOG00" + str_Datagram;
+                                            str_Datagram = "PC" + str_LogRspLength + "0R" + str_dst + "00" + str_Datagram;
                                             int i_LogCheckSum = 0;
                                             for (int ii = 0; ii < str_Datagram.Length - 2; ii++)
                                             {
@@ -2370,8 +2390,10 @@ namespace DS60MUComm
             }
             else if (SysPm.NowIF == EmConnect.RS232C || SysPm.NowIF == EmConnect.RS422)
             {
-                if ((SysPm.ap.BaudRate232c == EmBaudRate.BaudRate9600)
-                || (SysPm.ap.BaudRate232c == EmBaudRate.BaudRate19200))
+                // 接続中のリンクの通信速度で判定する
+                EmBaudRate linkRate = (SysPm.NowIF == EmConnect.RS422) ? SysPm.ap.BaudRate422 : SysPm.ap.BaudRate232c;
+                if ((linkRate == EmBaudRate.BaudRate9600)
+                || (linkRate == EmBaudRate.BaudRate19200))
                 {
                     i_Confirmkeepalive = 1000;
                 }
