@@ -43,5 +43,14 @@ namespace DS60MUApp.Tests
             Assert.Equal("7C", Communication.CalculateSumCheck("::00$", 3, 5));
             Assert.Throws<System.ArgumentException>(() => Communication.CalculateSumCheck("", 3, 5));
         }
+
+        [Fact]
+        public void ResultCodeIsShownAsItsText()
+        {
+            // 応答の結果コードは埋め込みリソースの文言で表示される
+            string text = Communication.ErrCode2ErrString("10");
+            Assert.False(string.IsNullOrEmpty(text));
+            Assert.NotEqual(text, Communication.ErrCode2ErrString("20"));
+        }
     }
 }
