@@ -418,108 +418,108 @@ namespace DS60MUApp
                                 // For DS-20URW the high digit selects the range. "0X" gives 30
                                 // minus X for X from 0 to F, and "1X" gives 14 minus X for X from
                                 // 0 to 4. For example, "0F" gives 15, "12" gives 12, and "15"
-                                // leaves rwdBm10 unchanged.
+                                // leaves rwdBm20 unchanged.
                                 switch (wSTATION_ANT_SET_DATA1[1])
                                 {
                                     case '0':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "00": rap.rwdBm10 = 30; break;
-                                            case "10": rap.rwdBm10 = 14; break;
+                                            case "00": rap.rwdBm20 = 30; break;
+                                            case "10": rap.rwdBm20 = 14; break;
                                         }
                                         break;
                                     case '1':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "01": rap.rwdBm10 = 29; break;
-                                            case "11": rap.rwdBm10 = 13; break;
+                                            case "01": rap.rwdBm20 = 29; break;
+                                            case "11": rap.rwdBm20 = 13; break;
                                         }
                                         break;
                                     case '2':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "02": rap.rwdBm10 = 28; break;
-                                            case "12": rap.rwdBm10 = 12; break;
+                                            case "02": rap.rwdBm20 = 28; break;
+                                            case "12": rap.rwdBm20 = 12; break;
                                         }
                                         break;
                                     case '3':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "03": rap.rwdBm10 = 27; break;
-                                            case "13": rap.rwdBm10 = 11; break;
+                                            case "03": rap.rwdBm20 = 27; break;
+                                            case "13": rap.rwdBm20 = 11; break;
                                         }
                                         break;
                                     case '4':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "04": rap.rwdBm10 = 26; break;
-                                            case "14": rap.rwdBm10 = 10; break;
+                                            case "04": rap.rwdBm20 = 26; break;
+                                            case "14": rap.rwdBm20 = 10; break;
                                         }
                                         break;
                                     case '5':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "05": rap.rwdBm10 = 25; break;
+                                            case "05": rap.rwdBm20 = 25; break;
                                         }
                                         break;
                                     case '6':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "06": rap.rwdBm10 = 24; break;
+                                            case "06": rap.rwdBm20 = 24; break;
                                         }
                                         break;
                                     case '7':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "07": rap.rwdBm10 = 23; break;
+                                            case "07": rap.rwdBm20 = 23; break;
                                         }
                                         break;
                                     case '8':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "08": rap.rwdBm10 = 22; break;
+                                            case "08": rap.rwdBm20 = 22; break;
                                         }
                                         break;
                                     case '9':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "09": rap.rwdBm10 = 21; break;
+                                            case "09": rap.rwdBm20 = 21; break;
                                         }
                                         break;
                                     case 'A':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0A": rap.rwdBm10 = 20; break;
+                                            case "0A": rap.rwdBm20 = 20; break;
                                         }
                                         break;
                                     case 'B':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0B": rap.rwdBm10 = 19; break;
+                                            case "0B": rap.rwdBm20 = 19; break;
                                         }
                                         break;
                                     case 'C':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0C": rap.rwdBm10 = 18; break;
+                                            case "0C": rap.rwdBm20 = 18; break;
                                         }
                                         break;
                                     case 'D':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0D": rap.rwdBm10 = 17; break;
+                                            case "0D": rap.rwdBm20 = 17; break;
                                         }
                                         break;
                                     case 'E':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0E": rap.rwdBm10 = 16; break;
+                                            case "0E": rap.rwdBm20 = 16; break;
                                         }
                                         break;
                                     case 'F':
                                         switch (wSTATION_ANT_SET_DATA1)
                                         {
-                                            case "0F": rap.rwdBm10 = 15; break;
+                                            case "0F": rap.rwdBm20 = 15; break;
                                         }
                                         break;
                                 }
@@ -576,7 +576,7 @@ namespace DS60MUApp
                 string cmdstr4 = "PCcccc0SCRW" + antennaPort + nCmdMsg.ToString("X4");
                 // Unlike RDWT_OperationSettings_ReadBlock2, the second address character here is the port in hex, not a
                 // fixed "0". The acknowledge check on line 526 must use the same form.
-                var cmdstr7 = "::" + stationAntNum.ToString("X") + antennaPort.ToString("X") + "?D2*2000000100H";
+                var cmdstr7 = "::" + stationAntNum.ToString("X") + antennaPort.ToString("X") + "?D2*3000000100H";
                 string cmdstr2 = Communication.CalculateSumCheck(cmdstr7, 3, cmdstr7.Length);
 
                 cmdstr7 += cmdstr2 + "\r";

@@ -2214,6 +2214,11 @@ namespace DS60MUApp
                 {
                     IsWriteDataValid = false;
                 }
+                catch (ArgumentOutOfRangeException)
+                {
+                    // 空欄の16進変換
+                    IsWriteDataValid = false;
+                }
             }
             TXT_BorderChange(TXT_WriteData4C22, IsWriteDataValid);
         }
