@@ -13,22 +13,27 @@ namespace DeviceStandIn
     public sealed class StandInServer : IDisposable
     {
         private readonly TcpListener listener;
-        private readonly string password;
         private volatile bool running;
-        public Controller Controller { get; } = new Controller();
+        private readonly List<Socket> clients = new List<Socket>();
+        public Controller Controller { get; }
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
         /// <summary>When set, no reply is sent (the tool's no-reply path).</summary>
         public volatile bool Silent;
         /// <summary>When set, the next PC reply goes out with a wrong checksum.</summary>
         public volatile bool CorruptNextChecksum;
 
-        static StandInServer() { Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); }
-        public static readonly Encoding Enc = Encoding.GetEncoding("shift_jis");
+        // 登録してから取得する（フィールド初期化子は静的コンストラクタ本体より先に走る）
+        public static readonly Encoding Enc = ShiftJis();
+        private static Encoding ShiftJis()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            return Encoding.GetEncoding("shift_jis");
+        }
 
         public StandInServer(int port = 2020, string password = null)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
-            this.password = password;
+            Controller = new Controller(password);
         }
 
         public void Start()
@@ -44,6 +49,7 @@ namespace DeviceStandIn
             {
                 Socket s;
                 try { s = listener.AcceptSocket(); } catch { return; }
+                lock (clients) { clients.RemoveAll(c => !c.Connected); clients.Add(s); }
                 new Thread(() => Serve(s)) { IsBackground = true, Name = "StandIn-Client" }.Start();
             }
         }
@@ -54,6 +60,7 @@ namespace DeviceStandIn
             {
                 var buf = new List<byte>();
                 var rx = new byte[4096];
+                string password = Controller.LoginPassword;    // 設定 use_password / password
                 bool loggedIn = password == null;
                 if (!loggedIn) s.Send(new byte[] { 0xFF, 0xFB, 0x01, 0xFF, 0xFB, 0x03 });  // telnet風の開始
                 var line = new StringBuilder();
@@ -120,6 +127,8 @@ namespace DeviceStandIn
         {
             running = false;
             try { listener.Stop(); } catch { }
+            lock (clients)
+                foreach (Socket s in clients) try { s.Close(); } catch { }   // 接続も切る
         }
     }
 }

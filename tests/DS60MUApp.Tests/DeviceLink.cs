@@ -46,8 +46,8 @@ namespace DS60MUApp.Tests
         internal static void Close()
         {
             if (Server == null) return;
+            Server.Dispose();       // 先に切ると受信スレッドがすぐ止まる
             Communication.Comm_Close_Contoroller();
-            Server.Dispose();
             Server = null;
         }
     }
