@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -121,6 +121,9 @@ namespace DS60MUApp
         {
             InitializeComponent();
             rule = new RuleManger();
+            // The command list is filled first, because the text handlers below read the selected
+            // command.
+            Tab_PG_ViewModel();
 
             // Initial texts match the HEX default base, so the first base conversion parses them
             // correctly.
@@ -128,8 +131,6 @@ namespace DS60MUApp
             TXT_BytesCount.Text = "1";
             TXT_SendAddress.Text = "0";
             TXT_WriteData.Text = "0";
-
-            Tab_PG_ViewModel();
 
             //属性
             i_zokusei_tag = 0;

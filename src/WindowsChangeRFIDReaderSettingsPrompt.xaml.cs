@@ -37,6 +37,8 @@ namespace DS60MUApp
         /// </summary>
         private void COMBO1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // 選んだ機種を保存してから再描画する（再描画と読み書きはこの機種を見る）
+            if (COMBO1.SelectedItem != null) { GlobalVariables.Global_SelectedModelName = ((ComboBoxItem)COMBO1.SelectedItem).Tag.ToString(); }
             //オペレーション設定ダイアログを再描画
             if (UserControl_WCRFIDSP_OperationSettings != null) { UserControl_WCRFIDSP_OperationSettings.UpdateStackPanelVisibility(AntennaPort); }
         }

@@ -596,6 +596,7 @@ namespace DS60MUComm
             {
                 case EmConnect.USB:
                     b_res = Comm_Open_Serial();
+                    i_Com_StationNum = 0;
                     str_ComIF="USB";
                     break;
                 case EmConnect.RS232C:
@@ -1178,7 +1179,7 @@ namespace DS60MUComm
                     Encoding enc = Encoding.GetEncoding("shift_jis");
                     string strtmp = enc.GetString(Byte_data);
 
-                    SysPm.log.WriteLine(string.Format("T," + str_ComIF + " : " + strtmp.Substring(0, strtmp.Length - 1)));
+                    SysPm.log.WriteLine("T," + str_ComIF + " : " + strtmp.Substring(0, strtmp.Length - 1));
                     Interlocked.Increment(ref currentWaitingTasks);
                     // Commによる通信
                     switch (SysPm.NowIF)
@@ -1225,8 +1226,8 @@ namespace DS60MUComm
                                 {
                                     Byte_retdata = new byte[1];
                                     Byte_retdata[0] = 0x00;
-                                    SysPm.log.WriteLine(string.Format("ER,T:" + strtmp));
-                                    SysPm.log.WriteLine(string.Format("ER,CheckSum:" + Rx_data));
+                                    SysPm.log.WriteLine("ER,T:" + strtmp);
+                                    SysPm.log.WriteLine("ER,CheckSum:" + Rx_data);
                                 }
                                 else
                                 {
@@ -1234,8 +1235,8 @@ namespace DS60MUComm
                                     {
                                         if (Rx_data.Substring(11, 2) != "00")
                                         {
-                                            SysPm.log.WriteLine(string.Format("ER,T:" + strtmp));
-                                            SysPm.log.WriteLine(string.Format("ER,R:" + Rx_data));
+                                            SysPm.log.WriteLine("ER,T:" + strtmp);
+                                            SysPm.log.WriteLine("ER,R:" + Rx_data);
                                         }
                                     }
                                 }
@@ -1330,7 +1331,7 @@ namespace DS60MUComm
                         buffer = await RecieveWait30D(i_wait_time);
                         i_byte_counter = buffer.Length;
                         var strtmp = (Encoding.GetEncoding("shift_jis").GetString(buffer));
-                        SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + strtmp.Substring(0, strtmp.Length - 1)));
+                        SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + strtmp.Substring(0, strtmp.Length - 1));
                         if (i_byte_counter < 5)
                         {
                             //5バイト未満はヘッダを含まないゴミデータ。
@@ -1367,11 +1368,11 @@ namespace DS60MUComm
                             }
                             //リセットコード送信
                             SP_port.WriteLine(str_Reset);// リセットコマンド"::0000700000" 送信
-                            SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + str_Reset.Substring(0, str_Reset.Length - 1)));
+                            SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + str_Reset.Substring(0, str_Reset.Length - 1));
                             await Task.Delay(5);
                             //リセットコード受信
                             tmp = await RecieveLineWait30D(1500);            // "::0000700000\r" 受信
-                            SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1)));
+                            SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1));
                             if (tmp.Substring(4, 1) == "%")
                             {
                                 //comTimeOutへ戻す
@@ -1382,7 +1383,7 @@ namespace DS60MUComm
                             {
                                 //Dataデータ 
                                 tmp = await RecieveLineWait30D(1500);            // "::0000700000\r" 受信
-                                SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1)));
+                                SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1));
                                 await Task.Delay(5);
                                 break;
                             }
@@ -1397,17 +1398,17 @@ namespace DS60MUComm
                     {
                         //リセットコード送信
                         SP_port.WriteLine(str_Reset);// リセットコマンド"::0000700000" 送信
-                        SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + str_Reset.Substring(0, str_Reset.Length - 1)));
+                        SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + str_Reset.Substring(0, str_Reset.Length - 1));
                         //リセットコード受信
                         tmp = await RecieveLineWait(1500);            // "::0000700000\r" 受信
-                        SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1)));
+                        SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1));
                         if (tmp.Length > 4)
                         {
                             if (tmp.Substring(4, 1) == "$")
                             {
                                 //Dataデータ
                                 tmp = await RecieveLineWait30D(1500);            // "::0000700000\r" 受信
-                                SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1)));
+                                SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + tmp.Substring(0, tmp.Length - 1));
                             }
                         }
                     }
@@ -1423,7 +1424,7 @@ namespace DS60MUComm
                     buffer = await RecieveWait(i_wait_time);
                     Byte_RetData = buffer;
                     i_ret_counter = Byte_RetData.Length;
-                    SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, i_ret_counter - 1)));
+                    SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, i_ret_counter - 1));
                 }
             }
             catch(Exception ex)
@@ -1529,7 +1530,7 @@ namespace DS60MUComm
                     byteRecv = Byte_RetData.Length;
                 }
                 byteRecv = Byte_RetData.Length;
-                SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, byteRecv - 1)));
+                SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, byteRecv - 1));
                 if (byteRecv > 1)
                 {
                     //送信コマンドのチェック
@@ -1551,7 +1552,7 @@ namespace DS60MUComm
                             }
                             Byte_RetData = await RecieveWait30D(i_wait_time);
                             byteRecv = Byte_RetData.Length;
-                            SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, byteRecv - 1)));
+                            SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_RetData).Substring(0, byteRecv - 1));
                             // byteRrecv=0の場合は受信できていない状態。
                             if (byteRecv <= 0)
                             {
@@ -1595,7 +1596,7 @@ namespace DS60MUComm
                                     //ステータス復元作業
                                     await Task.Delay(20);
                                     byteSend = client.Send(Byte_ResReqCom);
-                                    SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResReqCom).Substring(0, byteSend - 1)));
+                                    SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResReqCom).Substring(0, byteSend - 1));
                                     await Task.Delay(5);
                                 }
                             }
@@ -1605,13 +1606,13 @@ namespace DS60MUComm
                                 //リセットコード送信
                                 await Task.Delay(20);
                                 byteSend = client.Send(Byte_ResetCom);
-                                SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetCom).Substring(0, byteSend - 1)));
+                                SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetCom).Substring(0, byteSend - 1));
                                 await Task.Delay(5);
 
                                 //リセットコード受信
                                 Byte_ResetRes = await RecieveWait30D(i_wait_time);
                                 byteResRes = Byte_ResetRes.Length;
-                                SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1)));
+                                SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1));
                                 if (Byte_ResetRes[4] == '%')
                                 {
                                     client.ReceiveTimeout = SysPm.ap.ComTimeOut;
@@ -1620,12 +1621,12 @@ namespace DS60MUComm
                                 {
                                     Byte_ResetRes = await RecieveWait30D(i_wait_time);
                                     byteResRes = Byte_ResetRes.Length;
-                                    SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1)));
+                                    SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1));
 
                                     //データ再送信
                                     await Task.Delay(20);
                                     byteSend = client.Send(Byte_data);
-                                    SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_data).Substring(0, byteSend - 1)));
+                                    SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_data).Substring(0, byteSend - 1));
                                     await Task.Delay(5);
                                 }
                             }
@@ -1641,14 +1642,14 @@ namespace DS60MUComm
                             //リセットコード送信
                             await Task.Delay(20);
                             byteSend = client.Send(Byte_ResetCom);
-                            SysPm.log.WriteLine(string.Format("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetCom).Substring(0, byteSend - 1)));
+                            SysPm.log.WriteLine("T," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetCom).Substring(0, byteSend - 1));
                             await Task.Delay(5);
                             for (int i = 0; i <= 100; i++)
                             {
                                 //リセットコード受信
                                 Byte_ResetRes = await RecieveWait30D(10000);
                                 byteResRes = Byte_ResetRes.Length;
-                                SysPm.log.WriteLine(string.Format("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1)));
+                                SysPm.log.WriteLine("R," + SysPm.NowIF.ToString() + " : " + Encoding.GetEncoding("shift_jis").GetString(Byte_ResetRes).Substring(0, byteResRes - 1));
                                 if (Byte_ResetRes[4] == '%')
                                 {
                                     break;

@@ -144,13 +144,14 @@ namespace DS60MUApp.Tests
             Assert.StartsWith("2025/06/15 12:30", SysPm.rap.rbNT);
         }
 
+        /// <summary>波括弧を含む値も送受信のログ行で落ちない</summary>
         [Fact]
         public async Task SerialNumberComesBack()
         {
-            Assert.Equal(0, await SysPm.Com_SerialNoWrite("DS0012345"));
+            Assert.Equal(0, await SysPm.Com_SerialNoWrite("DS{0}12345"));
             SysPm.ap = new AppInfo();
             Assert.Equal(0, await SysPm.Com_SerialNoRead());
-            Assert.Equal("DS0012345", SysPm.ap.rbSER);
+            Assert.Equal("DS{0}12345", SysPm.ap.rbSER);
         }
 
         [Fact]
