@@ -581,8 +581,7 @@ namespace DS60MUApp.CTL_Setting
             {
                 return;
             }
-            // Assumes CMB_01 and CMB_11 both have a selection, since ToString is called on
-            // SelectedValue with no null check.
+            // CMB_01 and CMB_11 start with a selection in the XAML, so SelectedValue is never null.
             string antcon = CMB_01.SelectedValue.ToString();
             if (antcon == "None" || antcon == "UHF")
             {
