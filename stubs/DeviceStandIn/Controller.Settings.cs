@@ -52,7 +52,8 @@ namespace DeviceStandIn
         };
 
         // 初期化しても変わらない本体情報
-        private const string Version = "1.00", ParamVersion = "1.00", ProtocolVersion = "01", Mac = "02-00-00-00-00-01";
+        // パラメータ版数はプロトコル版数と同じ2桁の16進（バックアップ／リストアが16進で読む）
+        private const string Version = "1.00", ParamVersion = "01", ProtocolVersion = "01", Mac = "02-00-00-00-00-01";
 
         private int outputs;                             // WOP: bit0-3 = OA0-3, bit4-11 = OB0-7
         private readonly int inputs = 0;                 // I0-7 (no wiring in the stand-in)
@@ -175,7 +176,7 @@ namespace DeviceStandIn
                 "IPV6AD=" + S("ethernet_config.ip_v6_adr_str"), "IPV6PF=" + S("ethernet_config.ip_v6_prefix_len"),
                 "IPV6DG=" + S("ethernet_config.ip_v6_gateway"),
                 "IPP0EN=" + Flag("ethernet_config.port0", "PORT_ENABLE"), "IPP1EN=" + Flag("ethernet_config.port1", "PORT_ENABLE"),
-                "ETHPW=" + Flag("use_password", "PASSWORD_ENABLE"), "ETHPWL=0", "CDTO=" + S("inter_code_timeout"),
+                "ETHPW=" + Flag("use_password", "PASSWORD_ENABLE"), "ETHPWL=" + (S("password") != "" ? "1" : "0"), "CDTO=" + S("inter_code_timeout"),
             });
             return string.Join(",", l);
         }

@@ -35,6 +35,8 @@ namespace DS60MUApp.Tests
             Assert.Equal(0, await SysPm.Com_RS422Write());
             // ソフトI/O画面と同じ WOP: OA0 と OB0 をオン（出力 011、マスク 011）
             Assert.Equal("00", (await Send("PCbbbb0SWOP011011ssss\r")).Substring(11, 2));
+            SysPm.ap.wbPasswordEnabled = true;
+            Assert.Equal(0, await SysPm.Com_PasswordWrite("s3cret"));
 
             Assert.True(await SysPm.Comm_S_Status_STAT());
             Assert.Equal(EmOpeMode.StandardMode, SysPm.rap.wOpeMode);
@@ -43,6 +45,10 @@ namespace DS60MUApp.Tests
             Assert.Equal(EmAntenna.RFIDReaderUHF, SysPm.rap.wAnt0);
             Assert.Equal("192.168.1.20", SysPm.rap.wIPv4Address);
             Assert.Equal("00000001", SysPm.rap.rbSER);
+            Assert.True(SysPm.rap.wbPasswordEnabled);
+            Assert.Equal(1, SysPm.rap.riPWLength);         // パスワードあり: 状態タブで「設定済み」
+            // バックアップ／リストアはパラメータ版数を16進で読む
+            Assert.True(int.TryParse(SysPm.rap.rbPRMV, System.Globalization.NumberStyles.HexNumber, null, out _));
 
             Assert.True(await SysPm.Comm_S_Status_DYNA());
             Assert.Equal(EmConnect.IPv4, SysPm.rap.rNowIF);
