@@ -16,7 +16,7 @@ namespace DeviceStandIn
             string password = args.Length > 1 ? args[1] : null;
             using var server = new StandInServer(port, password);
             server.Start();
-            Console.WriteLine($"Device stand-in listening on 127.0.0.1:{server.Port}" + (password != null ? " (password set)" : ""));
+            Console.WriteLine($"Device stand-in listening on 127.0.0.1:{server.Port}" + (server.IPv6 ? $" and [::1]:{server.Port}" : "") + (password != null ? " (password set)" : ""));
             Thread.Sleep(Timeout.Infinite);
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for the RFID reader controller: the TCP listener and the framing of requests.
+// Stand-in for the RFID reader controller: the TCP listeners (127.0.0.1, and ::1 on the same port
+// where the machine has it) and the framing of requests.
 // PC frames are framed by their length field (binary UPD packets may hold CR); "::" frames end
 // at CR. Each frame is handed to the Controller, whose answer is sent back.
 using System;
@@ -13,10 +14,13 @@ namespace DeviceStandIn
     public sealed class StandInServer : IDisposable
     {
         private readonly TcpListener listener;
+        private TcpListener listener6;             // ::1（なければ null）
         private volatile bool running;
         private readonly List<Socket> clients = new List<Socket>();
         public Controller Controller { get; }
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+        /// <summary>Whether it also listens on ::1.</summary>
+        public bool IPv6 => listener6 != null;
         /// <summary>When set, no reply is sent (the tool's no-reply path).</summary>
         public volatile bool Silent;
         /// <summary>When set, the next PC reply goes out with a wrong checksum.</summary>
@@ -40,15 +44,24 @@ namespace DeviceStandIn
         {
             listener.Start();
             running = true;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "StandIn-Accept" }.Start();
+            new Thread(() => AcceptLoop(listener)) { IsBackground = true, Name = "StandIn-Accept" }.Start();
+            try
+            {
+                // IPv6 の接続用に ::1 でも同じポートで待つ（::1 のない機械では IPv4 だけ）
+                var l6 = new TcpListener(IPAddress.IPv6Loopback, Port);
+                l6.Start();
+                listener6 = l6;
+                new Thread(() => AcceptLoop(l6)) { IsBackground = true, Name = "StandIn-Accept6" }.Start();
+            }
+            catch (SocketException) { }
         }
 
-        private void AcceptLoop()
+        private void AcceptLoop(TcpListener l)
         {
             while (running)
             {
                 Socket s;
-                try { s = listener.AcceptSocket(); } catch { return; }
+                try { s = l.AcceptSocket(); } catch { return; }
                 lock (clients) { clients.RemoveAll(c => !c.Connected); clients.Add(s); }
                 new Thread(() => Serve(s)) { IsBackground = true, Name = "StandIn-Client" }.Start();
             }
@@ -126,7 +139,7 @@ namespace DeviceStandIn
         public void Dispose()
         {
             running = false;
-            try { listener.Stop(); } catch { }
+            try { listener.Stop(); listener6?.Stop(); } catch { }
             lock (clients)
                 foreach (Socket s in clients) try { s.Close(); } catch { }   // 接続も切る
         }
