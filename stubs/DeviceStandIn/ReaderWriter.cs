@@ -3,7 +3,7 @@
 // (SysPm.3/4/5/11/12/13, the reader search window, the EPC read/write, PG, tag access test and
 // tag backup/restore screens, Communication.Comm_Accsess_Ether), not from any product
 // documentation. Every answer is built from the memory held here: the reader's setting blocks,
-// the tag's EPC bank, the tag's memory.
+// the tag's EPC bank, the memory of the tag on each antenna, the controller's RFID control memory.
 //
 // Reply lines ("::" + station + port/antenna, then a mark, then a checksum):
 //   '$' = accepted (ack), '#' = done (+ echo of the request after '?' + data as hex),
@@ -156,16 +156,66 @@ namespace DeviceStandIn
         private static string Line(string body) => Controller.WithSum(body) + "\r";
     }
 
-    /// <summary>The tag reached by raw "::" frames ("::" + station + antenna + "?" + code ...):
-    /// every request is accepted ('$') and then answered ('#' done / '%' refused).</summary>
+    /// <summary>A memory and the address ranges in it that exist and that may be written.</summary>
+    public class Memory
+    {
+        public readonly byte[] Bytes;
+        private readonly (int lo, int hi)[] areas, writable;
+
+        public Memory(int size, (int, int)[] areas, (int, int)[] writable)
+        {
+            Bytes = new byte[size]; this.areas = areas; this.writable = writable;
+        }
+
+        /// <summary>null when addr .. addr+n-1 lies in one area (in one writable area for a write);
+        /// else the '%' error code: 12 = no such address, 30 = not writable.</summary>
+        public string Refusal(int addr, int n, bool write) =>
+            !In(areas, addr, n) ? "12" : write && !In(writable, addr, n) ? "30" : null;
+
+        private static bool In((int lo, int hi)[] a, int addr, int n) => a.Any(r => addr >= r.lo && addr + n - 1 <= r.hi);
+    }
+
+    /// <summary>The tags reached by raw "::" frames ("::" + station + antenna + "?" + code ...), one
+    /// on each antenna, and the RFID control memory the controller keeps beside them. Every request
+    /// is accepted ('$') and then answered: '#' done, '%' + code + error code refused. The forms are
+    /// those the PG tab builds and its DisplayResult reads (UserControl_PG.xaml.cs):
+    ///   tag commands: code "**" attribute fields "H" [ID code 8 when attribute % 3 &gt; 0] [data];
+    ///   the reply is '#' + the request up to 'H' [+ the bytes read as hex].
+    ///   10 read, 1C short read (page × 32): addr4/page4 + len4 → + data; 12 ID code read → + ID code.
+    ///   20 write, 2C short write: + len bytes; 22 ID code write: + 8 hex; 30 clear: + fill byte;
+    ///   31 initialize: data area to 00.
+    ///   13/14 tag → RFID memory, 23/24 RFID memory → tag, 40/41 tag → the other antenna's tag:
+    ///   addr4 (tag) + len4 + send address4 (the other side); the verifying forms 14/24/41 check a
+    ///   copy that cannot differ here.
+    ///   50/52/60 check addr4 + len4 ("********" = the data area), 51/53 the tag; 50 and 53 add
+    ///   their result byte (00 = no fault).
+    ///   RFID memory: 15 read, 25 write, 35 clear: code + addr4 + len4 + "H" [+ data / fill byte],
+    ///   reply '#' + the request up to 'H' [+ data]. 36 RFID memory to 00, 37 histories to 00,
+    ///   55 self-diagnosis, 70 reset: '#' + code. 71: the last result again.
+    /// Refused: 10 bad form, 12 no such address, 1A data length, 21 ID code not the tag's,
+    /// 30 write to a read-only area.</summary>
     public class TagResponder
     {
-        /// <summary>The tag's memory: code 10 reads it, code 20 writes it (7552 bytes, the access
-        /// test's limit).</summary>
-        public readonly byte[] Memory = Enumerable.Range(0, 7552).Select(i => (byte)(i * 7 + (i >> 8))).ToArray();
+        private static readonly (int, int)[] RfidAreas = { (0, 0x1D7F), (0x8000, 0x807D), (0x9000, 0x9E0D), (0xA000, 0xA00E) };
+        private const int DataBytes = 0x1D80, IdCode = 0x8040, Page = 32;
 
-        private const string Refused = "10";
-        private string last;                   // ?71 で返す直前の結果行
+        /// <summary>The tag on each antenna: data 0000-1D7F, system area 8000-807D (free area
+        /// 8000-803F, ID code 8040-8043, read-only counters 8044-8051, settings 8052-807D).</summary>
+        public readonly Memory[] Tag = { NewTag(), NewTag() };
+
+        /// <summary>RFID control memory: the tag's ranges plus 9000-9E0D (operation, histories
+        /// 90A0-9D81) and A000-A00E, all writable.</summary>
+        public readonly Memory Rfid = new Memory(0xA00F, RfidAreas, RfidAreas);
+
+        private const string BadForm = "10", BadLength = "1A", NoTag = "21";
+        private string last;                   // ?71 で返す直前の結果
+
+        private static Memory NewTag()
+        {
+            var m = new Memory(0x807E, new[] { (0, 0x1D7F), (0x8000, 0x807D) }, new[] { (0, 0x1D7F), (0x8000, 0x8043), (0x8052, 0x807D) });
+            for (int i = 0; i < DataBytes; i++) m.Bytes[i] = (byte)(i * 7 + (i >> 8));
+            return m;
+        }
 
         /// <summary>frame: a raw "::" frame without CR. Returns the reply lines, each without CR.</summary>
         public List<string> Answer(string frame)
@@ -178,36 +228,96 @@ namespace DeviceStandIn
             string result;
             lock (this)
             {
-                try
+                if (code == "71") result = last ?? "%71" + BadForm;      // 応答要求: 直前の結果
+                else
                 {
-                    switch (code)
-                    {
-                        case "70": result = head + "#70"; break;                 // リセット
-                        case "71": result = last ?? head + "%71" + Refused; break; // 応答要求: 直前の結果
-                        case "10": result = Access(head, body, false); break;
-                        case "20": result = Access(head, body, true); break;
-                        default: result = head + "%" + code + Refused; break;
-                    }
+                    try { result = Command(head[q - 1] - '0', code, body); }
+                    catch (Exception) { result = "%" + BadForm; }
+                    if (result[0] == '%') result = "%" + code + result.Substring(1);
+                    last = result;
                 }
-                catch (Exception) { result = head + "%" + code + Refused; }
-                if (code != "71") last = result;
             }
-            return new List<string> { Controller.WithSum(head + "$"), Controller.WithSum(result) };
+            return new List<string> { Controller.WithSum(head + "$"), Controller.WithSum(head + result) };
         }
 
-        /// <summary>10 / 20 + "**" + attribute + addr4 + len4 + "H" [+ data]: '#' + echo (without
-        /// the written data) [+ the bytes read as hex].</summary>
-        private string Access(string head, string body, bool write)
+        /// <summary>One request on antenna ant: '#' + reply, or '%' + error code.</summary>
+        private string Command(int ant, string code, string body)
         {
-            int addr = Convert.ToInt32(body.Substring(5, 4), 16);
-            int n = Convert.ToInt32(body.Substring(9, 4), 16);
-            string echo = body.Substring(0, 14);
-            string data = body.Substring(14);
-            if (body.Substring(2, 2) != "**" || echo[13] != 'H' || addr + n > Memory.Length || (write && data.Length != n * 2))
-                return head + "%" + body.Substring(0, 2) + Refused;
-            if (!write) return head + "#" + echo + Convert.ToHexString(Memory, addr, n);
-            Convert.FromHexString(data).CopyTo(Memory, addr);
-            return head + "#" + echo;
+            switch (code)
+            {
+                case "70": case "55": return "#" + code;                            // リセット / 自己診断
+                case "36": Array.Clear(Rfid.Bytes); return "#36";                    // RFID制御の初期化
+                case "37": Array.Clear(Rfid.Bytes, 0x90A0, 0x9D82 - 0x90A0); return "#37";   // 履歴の初期化
+                case "15": case "25": case "35": return Control(code, body);
+            }
+            Memory tag = Tag[ant];
+            int h = body.IndexOf('H');
+            if (body.Substring(2, 2) != "**" || h < 5) return "%" + BadForm;
+            string echo = body.Substring(0, h + 1), rest = body.Substring(h + 1), fields = body.Substring(5, h - 5);
+            int[] f = fields == "********" ? new[] { 0, DataBytes }
+                : Enumerable.Range(0, fields.Length / 4).Select(i => Convert.ToInt32(fields.Substring(i * 4, 4), 16)).ToArray();
+            if ((body[4] - '0') % 3 > 0)       // 属性でIDコード指定: IDコードが一致するタグだけが応答する
+            {
+                if (rest.Substring(0, 8) != Convert.ToHexString(tag.Bytes, IdCode, 4)) return "%" + NoTag;
+                rest = rest.Substring(8);
+            }
+            switch (code)
+            {
+                case "10": return Read(tag, echo, f[0], f[1]);
+                case "1C": return Read(tag, echo, f[0] * Page, f[1]);
+                case "12": return Read(tag, echo, IdCode, 4);
+                case "20": return Write(tag, echo, f[0], f[1], rest);
+                case "2C": return Write(tag, echo, f[0] * Page, f[1], rest);
+                case "22": return Write(tag, echo, IdCode, 4, rest);
+                case "30": return Fill(tag, echo, f[0], f[1], rest);
+                case "31": return Fill(tag, echo, 0, DataBytes, "00");
+                case "13": case "14": return Copy(tag, f[0], Rfid, f[2], f[1], echo);
+                case "23": case "24": return Copy(Rfid, f[2], tag, f[0], f[1], echo);
+                case "40": case "41": return Copy(tag, f[0], Tag[1 - ant], f[2], f[1], echo);
+                case "50": case "52": case "60": return Check(tag, echo, f[0], f[1], code == "50" ? "00" : "");
+                case "51": case "53": return Check(tag, echo, 0, DataBytes, code == "53" ? "00" : "");
+                default: return "%" + BadForm;
+            }
         }
+
+        /// <summary>RFID memory: code + addr4 + len4 + "H" [+ data / fill byte].</summary>
+        private string Control(string code, string body)
+        {
+            int addr = Convert.ToInt32(body.Substring(2, 4), 16), n = Convert.ToInt32(body.Substring(6, 4), 16);
+            string echo = body.Substring(0, 11), data = body.Substring(11);
+            if (echo[10] != 'H') return "%" + BadForm;
+            return code == "15" ? Read(Rfid, echo, addr, n) : code == "25" ? Write(Rfid, echo, addr, n, data) : Fill(Rfid, echo, addr, n, data);
+        }
+
+        private static string Read(Memory m, string echo, int addr, int n) =>
+            m.Refusal(addr, n, false) is string e ? "%" + e : "#" + echo + Convert.ToHexString(m.Bytes, addr, n);
+
+        private static string Write(Memory m, string echo, int addr, int n, string data)
+        {
+            if (m.Refusal(addr, n, true) is string e) return "%" + e;
+            if (data.Length != n * 2) return "%" + BadLength;
+            Convert.FromHexString(data).CopyTo(m.Bytes, addr);
+            return "#" + echo;
+        }
+
+        /// <summary>Clear: n bytes from addr set to the fill byte (2 hex).</summary>
+        private static string Fill(Memory m, string echo, int addr, int n, string fill)
+        {
+            if (m.Refusal(addr, n, true) is string e) return "%" + e;
+            if (fill.Length != 2) return "%" + BadLength;
+            Array.Fill(m.Bytes, Convert.ToByte(fill, 16), addr, n);
+            return "#" + echo;
+        }
+
+        private static string Copy(Memory from, int src, Memory to, int dst, int n, string echo)
+        {
+            if ((from.Refusal(src, n, false) ?? to.Refusal(dst, n, true)) is string e) return "%" + e;
+            Array.Copy(from.Bytes, src, to.Bytes, dst, n);
+            return "#" + echo;
+        }
+
+        /// <summary>Diagnosis of an area: it must exist; a memory held here has no faults to find.</summary>
+        private static string Check(Memory m, string echo, int addr, int n, string result) =>
+            m.Refusal(addr, n, false) is string e ? "%" + e : "#" + echo + result;
     }
 }

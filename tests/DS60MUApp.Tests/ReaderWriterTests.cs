@@ -139,7 +139,7 @@ namespace DS60MUApp.Tests
             string reply = enc.GetString(await Communication.Comm_Access_Contoroller(enc.GetBytes(cmd), 3000, false));
 
             Assert.Equal('#', reply[4]);
-            Assert.Equal(Convert.ToHexString(DeviceLink.Server.Controller.Tags.Memory, 0x1A, 16), reply.Substring(19, 32));
+            Assert.Equal(Convert.ToHexString(DeviceLink.Server.Controller.Tags.Tag[0].Bytes, 0x1A, 16), reply.Substring(19, 32));
         }
     }
 }
