@@ -218,8 +218,30 @@ namespace DS60MUApp.CTL_Setting
             set_weekdayname();  // 曜日名をセットする。
         }
 
-        private void buttonRead_Click(object sender, RoutedEventArgs e)
+        private async void buttonRead_Click(object sender, RoutedEventArgs e)
         {
+            SysPm.log.WriteLine("E,The read button was pressed to retrieve the DateTime from the device.");
+
+            // 時計はステータス(NT)で読む。書式は決まっていないので不変カルチャで解釈する。
+            if (!await SysPm.Comm_S_Status_DYNA() ||
+                !DateTime.TryParse(SysPm.rap.rbNT, System.Globalization.CultureInfo.InvariantCulture,
+                    System.Globalization.DateTimeStyles.None, out DateTime dt))
+            {
+                cMessageBox.Show(Properties.Resources.UnableToRead, Properties.Resources.Error);
+                return;
+            }
+
+            // 手動設定にする。RBTN_2 の checkBox_Unchecked が欄を現在時刻にするので、その後でセットする。
+            RBTN_1.IsChecked = true;
+            comboBoxY.SelectedIndex = dt.Year - 2000;
+            comboBoxM.SelectedIndex = dt.Month - 1;
+            comboBoxD.SelectedIndex = dt.Day - 1;
+            comboBoxH.SelectedIndex = dt.Hour;
+            comboBoxm.SelectedIndex = dt.Minute;
+            comboBoxS.SelectedIndex = dt.Second;
+            set_weekdayname();  // 曜日名をセットする。
+
+            cMessageBox.Show(Properties.Resources.ReadFromDeviceCompleted);
         }
         private async void buttonWrite_Click(object sender, RoutedEventArgs e)
         {
