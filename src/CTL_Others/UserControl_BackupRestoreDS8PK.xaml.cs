@@ -336,6 +336,7 @@ namespace DS60MUApp.CTL_Others
 					this.TXT_RS_SIZE.Text = "";
 					this.TXT_RS_START.Text = "";
 					this.BTN_RESTORE.IsEnabled = false;
+					this.b_CorrectFileSelected = false;
 					// After a short pause, any replies left in the receive queue are discarded so
 					// the next command does not see them.
 					await Task.Delay(500);
