@@ -383,7 +383,9 @@ namespace DS60MUApp.CTL_Others
                             if (str_EPCData.Length < (i_Sidx + i_Lidx))
                             {
                                 TXT_Result.Text = "異常" + "\n" + Properties.Resources.ErrMess_EPC;
-                                return;
+                                b_Error = true;
+                                b_RetryError = false;
+                                break;
                             }
                             // Builds the EPC expected after the write: the prefix, then the new
                             // bytes, then the unchanged tail. The read at i_time 2 is compared
@@ -575,9 +577,20 @@ namespace DS60MUApp.CTL_Others
                                     {
                                         str_EPCData = str_RetData.Substring(18, (i_CmdDtLen * 2)+ 4);
                                     }
+                                    else
+                                    {
+                                        TXT_Result.Text = "異常";
+                                        TXT_ResultData.Text = str_RetData;
+                                        b_Error = true;
+                                        b_RetryError = false;
+                                        break;
+                                    }
                                     if (i_time == 2)
                                     {
                                         if (str_EPCData == str_EPCExpValue) TXT_ResultData.Text = str_EPCData.Substring(4, str_EPCData.Length - 4);
+                                        // A new PC can change the EPC length, so only the span up to the
+                                        // written bytes must read back as written.
+                                        else if (!str_EPCData.StartsWith(str_EPCExpValue.Substring(0, (i_Address * 2) - 4 + (i_ByteCnt * 2)), StringComparison.Ordinal)) TXT_Result.Text = "異常";
                                     }
                                 }
                                 else
