@@ -372,9 +372,8 @@ namespace DS60MUApp.CTL_Others
                 // from the device. For example, if OA1 was off and has just been ticked, the mask
                 // is 2, or "002", so only that output is asked to change.
                 str_MaskIOData = count2.ToString("X03");
-                // The throttle below measures time since the previous exchange. Resetting it to
-                // MinValue makes the elapsed time huge, so a user's write is not dropped just
-                // because a poll ran less than a second earlier.
+                // The throttle below measures time since the previous exchange and never skips a
+                // write. Resetting it to MinValue lets the next exchange run at once.
                 lastCalledTime = DateTime.MinValue;
                 Cyclic_IO_Read(true);
             }
@@ -426,10 +425,10 @@ namespace DS60MUApp.CTL_Others
 
                 DateTime now = DateTime.Now;
                 TimeSpan elapsedTime = now - lastCalledTime;
-                // Any exchange that starts within 1000 ms of the previous one is skipped, write
-                // included. A negative elapsed time, for example after the system clock is set
+                // A read-only exchange that starts within 1000 ms of the previous one is skipped;
+                // a write always goes ahead. A negative elapsed time, for example after the system clock is set
                 // back, is not treated as too soon, so polling carries on.
-                if (elapsedTime.TotalMilliseconds >= 0 &&  elapsedTime.TotalMilliseconds < 1000)
+                if (output_flag == false && elapsedTime.TotalMilliseconds >= 0 &&  elapsedTime.TotalMilliseconds < 1000)
                 {
                     return;
                 }
