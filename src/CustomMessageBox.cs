@@ -86,6 +86,8 @@ namespace DS60MUApp
 		}
 
 		int btn_width = 100;
+		// ShowDialogで表示した場合のみtrue
+		bool isModal = false;
 
 		public CustomMessageBox(string message, string caption, cMessageBoxButton buttons, double FontSizeMag = 1.0)
 		{
@@ -188,6 +190,7 @@ namespace DS60MUApp
 			CloseCurrent();
 
 			msgBoxWork = new CustomMessageBox(message, caption, buttons);
+			msgBoxWork.isModal = true;
 			return msgBoxWork.ShowDialog();
 		}
 		public static void ShowNoneBlock(string message, string caption, cMessageBoxButton buttons,double FontSizeMag)
@@ -252,9 +255,12 @@ namespace DS60MUApp
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)
 		{
-			// For a modeless window opened by ShowNoneBlock, this assignment throws
-			// InvalidOperationException.
-			DialogResult = false;
+			// DialogResult is only set for a window opened by ShowDialog; a modeless window
+			// opened by ShowNoneBlock does not accept it.
+			if (isModal)
+			{
+				DialogResult = false;
+			}
 			cutResult = System.Windows.MessageBoxResult.Cancel;
 			Close();
 		}
@@ -262,14 +268,20 @@ namespace DS60MUApp
 		private void YesButton_Click(object sender, RoutedEventArgs e)
 		{
 
-			DialogResult = true;
+			if (isModal)
+			{
+				DialogResult = true;
+			}
 			cutResult = System.Windows.MessageBoxResult.Yes;
 			Close();
 		}
 
 		private void NoButton_Click(object sender, RoutedEventArgs e)
 		{
-			DialogResult = false;
+			if (isModal)
+			{
+				DialogResult = false;
+			}
 			cutResult = System.Windows.MessageBoxResult.No;
 			Close();
 		}
