@@ -199,9 +199,8 @@ namespace Log
                     if( num > LogMaxNum) {
                         // 古いファイルを削除
                         try{
-                            // Picks the oldest file by creation time among all files directly in
-                            // the folder.
-                            FileInfo oldLog   = Directory.GetFiles(this.strLogPath)
+                            // Picks the oldest file by creation time among the counted log files.
+                            FileInfo oldLog   = Directory.GetFiles(this.strLogPath, strLogHead + "*.log", SearchOption.AllDirectories)
                                                     .Select(file => new FileInfo(file))
                                                     .OrderBy(fileInfo => fileInfo.CreationTime).FirstOrDefault();
                             if( oldLog!=null )
