@@ -106,13 +106,13 @@ namespace DS60MUApp
                     // side.
                     var start = "::" + stationAntNum.ToString("X") + "0$";
                     start += Communication.CalculateSumCheck(start, 3, start.Length);
-                    if (responselist4[0] == start && responselist4[1] != null)
+                    if (responselist4[0] == start && responselist4.Length > 1)
                     {
                         // The settings are 18 characters at offset 19 of the second line, which is
                         // nine bytes written as hex pairs.
                         command4 = responselist4[1].Substring(19, 18);
                     }
-                    else if (responselist4[0] == start && responselist4[1] == null)
+                    else if (responselist4[0] == start && responselist4.Length == 1)
                     {
                         // This second request uses command "?71" to fetch the data line when the
                         // acknowledge arrived without one.
@@ -538,8 +538,8 @@ namespace DS60MUApp
             }
             catch (Exception)
             {
-                // Any parse or index failure, such as a short line for Substring or a missing
-                // second line, ends here as false, and rap may already be partly updated.
+                // Any parse or index failure, such as a short line for Substring or a "?71" reply
+                // without a data line, ends here as false, and rap may already be partly updated.
                 bReturn = false;
             }
 
@@ -554,6 +554,7 @@ namespace DS60MUApp
             var enc = Encoding.GetEncoding("shift_jis");
             var bReturn = true;
             var nCmdMsg = 500;         //アプリケーション設定情報のコマンドメッセージを指定
+            var bSmrOpen = false;
             var stationAntNum = 0;     //ステーションアンテナ1のポート
             if (antennaPort == 0) stationAntNum = rap.wStationAnt0;
             else if (antennaPort == 1) stationAntNum = rap.wStationAnt1;
@@ -567,6 +568,7 @@ namespace DS60MUApp
 
                 var SendCommand7SMR = enc.GetBytes(cmdstr);
                 Communication.Comm_InternalCommandSet(SendCommand7SMR, cmdstr.Length);
+                bSmrOpen = true;
                 var p3 = await Communication.Comm_Access_Contoroller(SendCommand7SMR, 3000, false);
                 // A reply of a single zero byte means no response. The result is marked false, but
                 // the read still goes ahead.
@@ -595,13 +597,13 @@ namespace DS60MUApp
                 var commandSC = recmd.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
                 var start = "::" + stationAntNum.ToString("X") + antennaPort.ToString("X") + "$";
                 start += Communication.CalculateSumCheck(start, 3, start.Length);
-                if (commandSC[0] == start && commandSC[1] != null)
+                if (commandSC[0] == start && commandSC.Length > 1)
                 {
                     // The data is 24 characters at offset 19, which is twelve bytes written as hex
                     // pairs.
                     recmd = commandSC[1].Substring(19, 24);
                 }
-                else if (commandSC[0] == start && commandSC[1] == null)
+                else if (commandSC[0] == start && commandSC.Length == 1)
                 {
                     var SendCmd2 = "PCcccc0SCRW" + antennaPort + nCmdMsg.ToString("X4");
                     // The fallback "?71" request sends the port as a decimal digit. For ports 0
@@ -625,6 +627,7 @@ namespace DS60MUApp
                 }
                 else
                 {
+                    await RDWT_Control_Continue();
                     return false;
                 }
 
@@ -677,6 +680,7 @@ namespace DS60MUApp
 
                 var SendCommand7SMR1 = enc.GetBytes(cmdstr);
                 Communication.Comm_InternalCommandSet(SendCommand7SMR1, cmdstr.Length);
+                bSmrOpen = false;
                 p3 = await Communication.Comm_Access_Contoroller(SendCommand7SMR1, 3000, false);
                 if (p3[0] == 0 && p3.Length == 1) { bReturn = false; }    // レスポンスなし（NG）の場合は、NG判定
 
@@ -686,6 +690,7 @@ namespace DS60MUApp
                 // Exceptions from parsing or from a short reply are reported only as false. Fields
                 // assigned before the failure keep their new values.
                 bReturn = false;
+                if (bSmrOpen) await RDWT_Control_Continue();
             }
 
             return bReturn;
