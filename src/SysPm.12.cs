@@ -100,15 +100,14 @@ namespace DS60MUApp
                     befAnswerMsg += Communication.CalculateSumCheck(befAnswerMsg,
                                                               3, befAnswerMsg.Length);
                     // Lines come from splitting on CR with empty entries removed. If only one line
-                    // comes back, indexing the second line throws and the method returns false
-                    // through the catch.
-                    if (resData[0] == befAnswerMsg && resData[1] != null)
+                    // comes back, the antenna query below is sent instead.
+                    if (resData[0] == befAnswerMsg && resData.Length > 1)
                     {
                         // DS-60MUから受信したメッセージからビット以外を削除
                         SendSubCmd = resData[1].Substring(19, 8);
                     }
                     // センサー正常であるが、アンテナに何もつながっていないもしくはアンテナが壊れている可能性がある
-                    else if (resData[0] == befAnswerMsg && resData[1] == null)
+                    else if (resData[0] == befAnswerMsg && resData.Length == 1)
                     {
                         // センサー正常であるが、アンテナに何もつながっていないもしくはアンテナが壊れている可能性があるため、
                         // アンテナに何か取つ ついているかどうかをPCからセンサにコマンド送信する(51モニタ? 30ch?コマンド)
@@ -143,6 +142,7 @@ namespace DS60MUApp
                     else
                     {
                         // 失敗
+                        await RDWT_Control_Continue();
                         return false;
                     }
 
@@ -254,8 +254,9 @@ namespace DS60MUApp
             catch (Exception e)
             {
                 // Any exception, including short replies, bad indexes or hex parse errors, becomes
-                // false. Settings already written to rap stay as they were, and resume is not
+                // false. Settings already written to rap stay as they were, and resume is still
                 // sent.
+                await RDWT_Control_Continue();
                 return false;
             }
         }
@@ -337,13 +338,13 @@ namespace DS60MUApp
                     string befAnswerMsg = "::" + to.ToString("X") + antennaPort.ToString("X") + "$";
                     befAnswerMsg += Communication.CalculateSumCheck(befAnswerMsg,
                                                               3, befAnswerMsg.Length);
-                    if (resData[0] == befAnswerMsg && resData[1] != null)
+                    if (resData[0] == befAnswerMsg && resData.Length > 1)
                     {
                         // DS-60MUから受信したメッセージからビット以外を削除
                         SendSubCmd = resData[1].Substring(19, 10);
                     }
                     // センサー正常であるが、アンテナに何もつながっていないもしくはアンテナが壊れている可能性がある
-                    else if (resData[0] == befAnswerMsg && resData[1] == null)
+                    else if (resData[0] == befAnswerMsg && resData.Length == 1)
                     {
                         // センサー正常であるが、アンテナに何もつながっていないもしくはアンテナが壊れている可能性があるため、
                         // アンテナに何か取つ ついているかどうかをPCからセンサにコマンド送信する(51モニタ? 30ch?コマンド)
@@ -380,6 +381,7 @@ namespace DS60MUApp
                     else
                     {
                         // 失敗
+                        await RDWT_Control_Continue();
                         return false;
                     }
 
@@ -534,6 +536,7 @@ namespace DS60MUApp
             }
             catch (Exception e)
             {
+                await RDWT_Control_Continue();
                 return false;
             }
         }
