@@ -25,6 +25,7 @@ namespace DS60MUApp
 		{
 			Encoding sjisEnc = Encoding.GetEncoding("shift_jis");
 			bool Ret = true;
+			bool smrw1Pending = false;
 
 			// 最大受信バイト数
 			int maxReceiveBytes = 500;
@@ -57,6 +58,7 @@ namespace DS60MUApp
 
 				// 送信処理
 				var sendData1 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
+				smrw1Pending = true;
 
 				// 異常応答要求コマンドチェック
 				if (sendData1[0] == 0x00 && sendData1.Length == 1)
@@ -132,15 +134,15 @@ namespace DS60MUApp
 				expectedHeader += Communication.CalculateSumCheck(expectedHeader, 3, expectedHeader.Length);
 
 				// Split with RemoveEmptyEntries never yields null elements, so the null
-				// comparisons only matter through indexing. A reply holding only the header throws
-				// IndexOutOfRange here, and the catch returns false.
-				if (splitData[0] == expectedHeader && splitData[1] != null)
+				// comparisons only matter through indexing. A reply holding only the header takes
+				// the status query branch.
+				if (splitData[0] == expectedHeader && splitData.Length > 1)
 				{
 					// Takes 18 characters starting at offset 19 of the second line; only the first
 					// 14 are read below.
 					receiveData = splitData[1].Substring(19, 18);
 				}
-				else if (splitData[0] == expectedHeader && splitData[1] == null)
+				else if (splitData[0] == expectedHeader && splitData.Length == 1)
 				{
 					// 状態確認のための読出しアクセスコマンドの作成
 					strCommand = "PCcccc0SCRW" + antennaPort.ToString() + maxReceiveBytes.ToString("X4"); // 読出し機器(0)、読出し(SCRW)、ポート(port)、最大受信バイト数
@@ -198,6 +200,7 @@ namespace DS60MUApp
 				}
 				else
 				{
+					await RDWT_Control_Continue();
 					return false;
 				}
 
@@ -267,6 +270,7 @@ namespace DS60MUApp
 
 				// 送信処理
 				var sendData4 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
+				smrw1Pending = false;
 
 				// 異常応答要求コマンドチェック
 				if (sendData4[0] == 0x00 && sendData4.Length == 1)
@@ -280,6 +284,7 @@ namespace DS60MUApp
 			catch (Exception)
 			{
 				Ret = false;
+				if (smrw1Pending) await RDWT_Control_Continue();
 			}
 			return Ret;
 		}
