@@ -966,6 +966,7 @@ namespace DS60MUApp
                 }
                 else
                 {
+                    await RDWT_Control_Continue();
                     return false;
                 }
                 // The stack pops in reverse order, so Val1 through Val7 end up matching the fields
@@ -1067,7 +1068,7 @@ namespace DS60MUApp
                             break;
                     }
                     // The station field is hex, so "1F" gives 31. A value that is not hex throws,
-                    // which skips Continue and returns false.
+                    // which sends Continue from the catch and returns false.
                     rap.wStationAnt0 = Convert.ToInt32(Val7, 16);
                 }
                 else if(antennaPort == 1)
@@ -1161,6 +1162,7 @@ namespace DS60MUApp
             catch (Exception)
             {
                 bRet = false;
+                await RDWT_Control_Continue();
             }
 
             return bRet;
