@@ -237,10 +237,10 @@ namespace DS60MUApp
                 strOK += Communication.CalculateSumCheck(strOK, 3, strOK.Length);
                 // When the acknowledgement matches and a second record exists, nothing more is
                 // done and the method returns true.
-                if (strArray[0] == strOK && strArray[1] != null)
+                if (strArray[0] == strOK && strArray.Length > 1)
                 {
                 }
-                else if (strArray[0] == strOK && strArray[1] == null)
+                else if (strArray[0] == strOK && strArray.Length == 1)
                 {
                     strCmd = "PCcccc0SCRW" + antennaPort.ToString() + timeOut.ToString("X4");
                     // Sends the "?71" query to the same station, framed like the write.
@@ -264,8 +264,8 @@ namespace DS60MUApp
                     // inside the polling loop.
                     strRes = strInfo.Substring(17, strInfo.Length - 18 - 5);
                     strArray = strRes.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                    // strCheck is taken from the reply but is not used in the result.
-                    string strCheck = strArray[0].Substring(18, 14);
+                    // The write counts as done only when the "?71" reply is a '#' (completed) record.
+                    if (strArray[0].Substring(4, 1) != "#") bRet = false;
                 }
                 else return false;
             }
@@ -384,10 +384,10 @@ namespace DS60MUApp
                 string strOK = "::" + iStn.ToString("X") + "0$";
                 strOK += Communication.CalculateSumCheck(strOK, 3, strOK.Length);
                 // A reply whose first record is not the acknowledgement returns false.
-                if (strArray[0] == strOK && strArray[1] != null)
+                if (strArray[0] == strOK && strArray.Length > 1)
                 {
                 }
-                else if (strArray[0] == strOK && strArray[1] == null)
+                else if (strArray[0] == strOK && strArray.Length == 1)
                 {
                     strCmd = "PCcccc0SCRW" + antennaPort.ToString() + timeOut.ToString("X4");
                     strData = "::" + iStn.ToString("X") + "0?71";
@@ -408,7 +408,7 @@ namespace DS60MUApp
 
                     strRes = strInfo.Substring(17, strInfo.Length - 18 - 5);
                     strArray = strRes.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                    string strCheck = strArray[0].Substring(18, 14);
+                    if (strArray[0].Substring(4, 1) != "#") bRet = false;
                 }
                 else return false;
             }
@@ -568,10 +568,10 @@ namespace DS60MUApp
                 string strOK = "::" + iStn.ToString("X") + "0$";
                 strOK += Communication.CalculateSumCheck(strOK, 3, strOK.Length);
                 // The acknowledgement check is the same as for the connection blocks.
-                if (strArray[0] == strOK && strArray[1] != null)
+                if (strArray[0] == strOK && strArray.Length > 1)
                 {
                 }
-                else if (strArray[0] == strOK && strArray[1] == null)
+                else if (strArray[0] == strOK && strArray.Length == 1)
                 {
                     strCmd = "PCcccc0SCRW" + antennaPort.ToString() + timeOut.ToString("X4");
                     strData = "::" + iStn.ToString("X") + "0?71";
@@ -592,7 +592,7 @@ namespace DS60MUApp
 
                     strRes = strInfo.Substring(17, strInfo.Length - 18 - 5);
                     strArray = strRes.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                    string strCheck = strArray[0].Substring(18, 14);
+                    if (strArray[0].Substring(4, 1) != "#") bRet = false;
                 }
                 else return false;
             }
@@ -759,10 +759,10 @@ namespace DS60MUApp
 
                 string strOK = "::" + iStn.ToString("X") + "0$";
                 strOK += Communication.CalculateSumCheck(strOK, 3, strOK.Length);
-                if (strArray[0] == strOK && strArray[1] != null)
+                if (strArray[0] == strOK && strArray.Length > 1)
                 {
                 }
-                else if (strArray[0] == strOK && strArray[1] == null)
+                else if (strArray[0] == strOK && strArray.Length == 1)
                 {
                     strCmd = "PCcccc0SCRW" + antennaPort.ToString() + timeOut.ToString("X4");
                     strData = "::" + iStn.ToString("X") + "0?71";
@@ -783,7 +783,7 @@ namespace DS60MUApp
 
                     strRes = strInfo.Substring(17, strInfo.Length - 18 - 5);
                     strArray = strRes.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                    string strCheck = strArray[0].Substring(18, 14);
+                    if (strArray[0].Substring(4, 1) != "#") bRet = false;
                 }
                 else return false;
             }
@@ -901,10 +901,10 @@ namespace DS60MUApp
                 strOK += Communication.CalculateSumCheck(strOK, 3, strOK.Length);
                 // A matching acknowledgement with a second record returns true. A reply without
                 // the acknowledgement returns false.
-                if (strArray[0] == strOK && strArray[1] != null)
+                if (strArray[0] == strOK && strArray.Length > 1)
                 {
                 }
-                else if (strArray[0] == strOK && strArray[1] == null)
+                else if (strArray[0] == strOK && strArray.Length == 1)
                 {
                     strCmd = "PCcccc0SCRW" + antennaPort.ToString() + timeOut.ToString("X4");
                     strData = "::" + iStn.ToString("X") + "0?71";
@@ -925,7 +925,7 @@ namespace DS60MUApp
 
                     strRes = strInfo.Substring(17, strInfo.Length - 18 - 5);
                     strArray = strRes.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                    string strCheck = strArray[0].Substring(18, 14);
+                    if (strArray[0].Substring(4, 1) != "#") bRet = false;
                 }
                 else return false;
             }
