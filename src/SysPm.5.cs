@@ -287,9 +287,9 @@ namespace DS60MUApp
                 // Expected acknowledgement: "::", station hex, "0$", followed by its checksum.
                 string ck = "::" + iStn.ToString("X") + "0$";
                 ck += DS60MUComm.Communication.CalculateSumCheck(ck, 3, ck.Length);
-                if ((strRes[0] != ck) || (strRes[1] == null))
+                if ((strRes[0] != ck) || (strRes.Length < 2))
                 {
-                    if ((strRes[0] == ck) && (strRes[1] == null))
+                    if ((strRes[0] == ck) && (strRes.Length < 2))
                     {
                         // Sends command 71 to the same station using the same framing as the write
                         // command above.
@@ -311,10 +311,10 @@ namespace DS60MUApp
                         data = await Communication.Comm_Access_Contoroller(res, 3000, false);
                         str_resData = enc.GetString(data);
 
-                        // Drops the 17-character header and 23 trailing characters before
-                        // splitting the reply into lines.
+                        // Drops the 17-character header and 6 trailing characters before splitting
+                        // the reply into lines. The write counts as done only on a '#' record.
                         strRes = str_resData.Substring(17, str_resData.Length - 18 - 5).Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
-                        string generation = strRes[0].Substring(18, 14);
+                        if (strRes[0].Substring(4, 1) != "#") bRet = false;
                     }
                     else
                     {
