@@ -751,10 +751,13 @@ namespace DS60MUApp
                 {
                     //strCaptionからCOMを取得　
                     int index = strCaption.IndexOf("(COM");
+                    if (index < 0)
+                    {
+                        continue;
+                    }
                     // The caption is expected to end in "(COMn)". For "USB Serial Device (COM7)"
                     // this gives "COM7", and the next line stores 7. A caption without "(COM"
-                    // makes IndexOf return -1, so the substring becomes the whole caption and
-                    // int.Parse throws.
+                    // is skipped and adds no entry.
                     retCom = strCaption.Substring(index + 1).Replace(")", "");
                     // The number is cast to byte, so only values up to 255 keep their value.
                     // MaxUSBCom is not bounded here, so more than 50 matching entries would
