@@ -454,6 +454,9 @@ namespace DS60MUApp
         {
             log.WriteLine("D,InitializeDeviceExec Start");
             int ret = (int)EmReturn.Success;
+            // Set once the device has accepted SINI; an exception after that (in the reboot) does
+            // not make the initialization fail.
+            bool bInitDone = false;
 
             if (bDmyEnable == true)
             {
@@ -512,6 +515,7 @@ namespace DS60MUApp
                     }
 
                     log.WriteLine($"D,initializeation successful");
+                    bInitDone = true;
 
                     // The message differs because USB reboots here while other interfaces do not.
                     if (NowIF == EmConnect.USB)
@@ -556,6 +560,7 @@ namespace DS60MUApp
             }
             catch (Exception) 
             {
+                if (!bInitDone) ret = (int)EmReturn.ERR;
                 return ret;
             }
         }
