@@ -40,7 +40,7 @@ namespace DS60MUApp
                 while ((line = reader.ReadLine()) != null)
                 {
                     // A plain comma split, so fields cannot contain commas or quotes; a row with
-                    // fewer than five columns throws IndexOutOfRange.
+                    // fewer than four columns throws IndexOutOfRange. The last column is the result.
                     var columns = line.Split(',');
                     ret.Add(
                             new RuleRow
@@ -49,10 +49,10 @@ namespace DS60MUApp
                                 wComMeth = columns[1].Trim(),
                                 wRespMeth = columns[2].Trim(),
                                 PortNum = columns[3].Trim(),
-                                rbANTCN0 = columns[4].Trim(),
-                                wAnt0Mode = columns.Length > 5 ? columns[5].Trim() : null,
-                                rbANTCN1 = columns.Length > 6 ? columns[6].Trim() : null,
-                                wAnt1Mode = columns.Length > 7 ? columns[7].Trim() : null,
+                                rbANTCN0 = columns.Length > 5 ? columns[4].Trim() : null,
+                                wAnt0Mode = columns.Length > 6 ? columns[5].Trim() : null,
+                                rbANTCN1 = columns.Length > 7 ? columns[6].Trim() : null,
+                                wAnt1Mode = columns.Length > 8 ? columns[7].Trim() : null,
                                 result = columns.Last().Trim().ToUpper() == "TRUE"
                             }
                             );
