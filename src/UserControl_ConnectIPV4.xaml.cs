@@ -80,9 +80,15 @@ namespace DS60MUApp
                 }
 
                 var text = tb.Text;
+                if (!IsNumTextAllowed(text))
+                {
+                    tb.Text = regex09.Replace(text, "");
+                    tb.CaretIndex = tb.Text.Length;
+                    return;
+                }
                 if (text.Length > 0)
                 {
-                    // The earlier filters guarantee digits only, so Parse sees a non-empty digit
+                    // Non-digits such as a space are removed above, so Parse sees a non-empty digit
                     // string here.
                     if (int.Parse(text) > 255)
                     {
