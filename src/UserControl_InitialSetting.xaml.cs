@@ -565,9 +565,9 @@ namespace DS60MUApp
                     }
                     if ((WizardEnd.CkBxPW.IsChecked == true) && (iret == 0))
                     {
-                        // The password write result is not assigned to iret, so it does not affect
-                        // the completion check.
-                        await WizardPassword.PasswordWrite(false);
+                        // The password write result is assigned to iret, so a failure blocks
+                        // completion.
+                        iret = await WizardPassword.PasswordWrite(false);
                         SysPm.bWriteToDeviceInit = true;
                         SysPm.SetReqDeviceRebootStatus(true);
                     }

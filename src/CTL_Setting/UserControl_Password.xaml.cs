@@ -48,7 +48,8 @@ namespace DS60MUApp.CTL_Setting
 		/// <summary>
 		/// 画面の設定でパスワードを書き込む（bMsg=false: 確認・完了メッセージなし）
 		/// </summary>
-		public async Task PasswordWrite(bool bMsg)
+		/// <returns>0:成功, それ以外：失敗</returns>
+		public async Task<int> PasswordWrite(bool bMsg)
 		{
 			SysPm.ap.wbPasswordEnabled = (comboBoxPWEnable.SelectedValue.ToString() == "Enabled");
 			if (SysPm.ap.wbPasswordEnabled == true)
@@ -57,19 +58,21 @@ namespace DS60MUApp.CTL_Setting
 				if (pwBox1.Password != pwBox2.Password)
 				{
 					cMessageBox.Show(Properties.Resources.PasswordMismatch, Properties.Resources.Error, MessageBoxButton.OK);
-					return;
+					return (int)EmReturn.ERR;
 				}
 				// パスワード文字数（4文字以上）
 				if (pwBox1.Password.Length < 4)
 				{
 					cMessageBox.Show(Properties.Resources.PasswordLengthRequirement, Properties.Resources.Error, MessageBoxButton.OK);
-					return;
+					return (int)EmReturn.ERR;
 				}
 			}
-			if (await SysPm.WriteSettingToDevice(bMsg, EmWRC.PASS, pwBox1.Password, "") == 0)
+			int ret = await SysPm.WriteSettingToDevice(bMsg, EmWRC.PASS, pwBox1.Password, "");
+			if (ret == 0)
 			{                                                   // [DS-60MU] 書込
 				SysPm.PmDeepCopy(SysPm.ap, ref SysPm.bkap);		// [PCtool] 再取得
 			}
+			return ret;
 		}
 	}
 }
