@@ -83,7 +83,7 @@ namespace DS60MUApp
         /// </summary>
         /// <param name="dt"></param>
         /// <returns></returns>
-        private static DateTime CeilHour(DateTime dt)
+        internal static DateTime CeilHour(DateTime dt)
         {
             // 既に分以下が 0 なら何もしない
             if (dt.Minute == 0 && dt.Second == 0 && dt.Millisecond == 0)
@@ -132,8 +132,9 @@ namespace DS60MUApp
             win.checkBox4x2.IsChecked = SysPm.rap.kind_DS60MU;
             win.checkBoxSetTime.IsChecked = SysPm.rap.date_SPAN;
             // If no span has been stored yet, it is seeded with the time range of the loaded log,
-            // which update_list computes.
-            if (SysPm.rap.lstartDateTime == null || SysPm.rap.lendDateTime == null)
+            // which update_list computes. When no row has a readable time nothing is seeded and
+            // the dialog shows its defaults.
+            if ((SysPm.rap.lstartDateTime == null || SysPm.rap.lendDateTime == null) && Dt_FilterMin <= Dt_FilterMax)
             {
                 SysPm.rap.lstartDateTime = Dt_FilterMin;
                 SysPm.rap.lendDateTime = Dt_FilterMax;
@@ -141,7 +142,7 @@ namespace DS60MUApp
             if (SysPm.rap.date_SPAN == true)
             {
                 win.StartDatePicker.SelectedDate = SysPm.rap.startDateTime.Value.Date;
-                win.EndDatePicker.SelectedDate = SysPm.rap.endDateTime.Value.Date;
+                win.EndDatePicker.SelectedDate = CeilHour(SysPm.rap.endDateTime.Value).Date;
                 win.StartTimeComboBox.SelectedIndex = SysPm.rap.startDateTime.Value.Hour;
                 // The end hour is rounded up so the shown span still includes the last entry. For
                 // example, 14:20 is shown as 15.
@@ -794,11 +795,11 @@ namespace DS60MUApp
             if (i_length > 0)
             {
                 buttonFilter.IsEnabled = true;
-                // The span defaults start from the first entry and are widened below to the
-                // earliest and latest times in the whole list, not just the filtered rows.
-                // DateTime.Parse throws if any time string is not a date.
-                Dt_FilterMin = DateTime.Parse(List_items[0].DateTime.ToString());
-                Dt_FilterMax = Dt_FilterMin;
+                // The span defaults are set below to the earliest and latest times in the whole
+                // list, not just the filtered rows. Rows whose time is not a date are left out of
+                // these defaults and are not filtered by the span.
+                Dt_FilterMin = DateTime.MaxValue;
+                Dt_FilterMax = DateTime.MinValue;
             }
             else
             {
@@ -904,7 +905,15 @@ namespace DS60MUApp
                             b_result = false;
                         }
                     }
-                    DateTime time = DateTime.Parse(List_items[ii].DateTime.ToString());
+                    DateTime time;
+                    if (!DateTime.TryParse(List_items[ii].DateTime.ToString(), out time))
+                    {
+                        if (b_result == true)
+                        {
+                            List_items_Filter.Add(List_items[ii]);
+                        }
+                        continue;
+                    }
                     if (SysPm.rap.date_SPAN)
                     {
                         if (time < SysPm.rap.startDateTime)
