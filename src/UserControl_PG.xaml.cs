@@ -266,6 +266,11 @@ namespace DS60MUApp
             // with a count allow, except 50 (0).
             TXT_BytesCount.Text = "1";
             IsWriteDataValid = true;
+            // Command 22's ID code box keeps its text across loads, so it is checked again.
+            if (STK_WriteData4C22.Visibility == Visibility.Visible)
+            {
+                TXT_WriteData_Change4C22(null, null);
+            }
         }
 
         //*****************************************************************
@@ -1095,6 +1100,7 @@ namespace DS60MUApp
                 if(b_OnlyIDCodeNothing)
                 {
                     i_zokusei_ID = 0;
+                    i_zokusei_ID_tmp = 0;
                 }
 
                 // Command 22 carries a 32-bit ID code in its own box instead of the byte write
@@ -1756,7 +1762,7 @@ namespace DS60MUApp
                     IsSendAddressValid = false;
                 }
 
-                else if(str_TXT.Length > 4)
+                else if(str_TXT.Length > TXT_SendAddress.MaxLength)
                 {
                     IsSendAddressValid = false;
                 }
@@ -1903,7 +1909,7 @@ namespace DS60MUApp
                             // because one ANK character is one byte.
                             if (str_TXT[j] == '□')
                             {
-                                int_TXT = WriteData_preValue[j];
+                                int_TXT = (WriteData_preValue != null && j < WriteData_preValue.Length) ? WriteData_preValue[j] : 0;
                                 str_Char = str_TXT.Substring(j, 1);
                             }
                             else
@@ -2041,6 +2047,10 @@ namespace DS60MUApp
                     {
                         int_TXT = uint.MaxValue;
                     }
+                    catch (FormatException)
+                    {
+                        int_TXT = 0;
+                    }
                 }
 
                 if (str_Conv == "DEC")
@@ -2070,6 +2080,11 @@ namespace DS60MUApp
         private void TXT_WriteData_Change(object sender, TextChangedEventArgs e)
         {
             var CommandContent = (PGItem)CMB_Command.SelectedItem;
+            if (STK_WriteData4C22.Visibility == Visibility.Visible)
+            {
+                TXT_WriteData_Change4C22(null, e);
+                return;
+            }
             if (STK_BytesCount.Visibility == Visibility.Collapsed || STK_WriteData.Visibility == Visibility.Collapsed)
                 IsWriteDataValid = true;
             else
