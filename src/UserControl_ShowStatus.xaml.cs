@@ -134,9 +134,11 @@ namespace DS60MUApp
 
         public void ResumeAutoGetStatus() {
             isAutoGetStatusEnabled = true;
-            // The handler ignores sender and args, so passing null is accepted. This restarts the
-            // tick for the currently selected tab.
-            CHK_AutoGetStatus_Checked(null, null);
+            // The handler ignores sender and args, so passing null is accepted. When the box is
+            // ticked, this restarts the tick for the currently selected tab.
+            if (this.CHK_AutoGetStatus.IsChecked == true) {
+                CHK_AutoGetStatus_Checked(null, null);
+            }
         }
 
         //  「常時情報取得」チェックON
@@ -260,7 +262,7 @@ namespace DS60MUApp
         /// Sends the same STAT then DYNA sequence without refreshing any tab's labels. Both results
         /// are discarded.
         /// </summary>
-        private async void GetStatusExec_inverse() {
+        private async Task GetStatusExec_inverse() {
             var selectedTab = (TabItem)StatusTabs.SelectedItem;
 
             if (selectedTab != null) {
@@ -339,17 +341,16 @@ namespace DS60MUApp
         }
 
         //  ステータスCSV保存
-        private void Status_CSV_Save(string CSV_file_name) {
+        private async void Status_CSV_Save(string CSV_file_name) {
             //  StringBuilderクラスインスタンスを作成
             StringBuilder data = new StringBuilder();
             if (SysPm.bConnected) {
                 // The pause makes CHK_AutoGetStatus_Checked a no-op, so the auto-fetch tick cannot
                 // be restarted while the CSV is being built.
                 PauseAutoGetStatus();    // ステータス取得を一時停止
-                // This call is async void and is not awaited. writeData on the next line runs as
-                // soon as the first await yields, so the CSV holds whatever SysPm.rap contains at
-                // that moment. Its results are never shown in the labels.
-                GetStatusExec_inverse();   //フォーカスされているステータスページの要求時とは逆の取得を行う
+                // This call is awaited, so writeData on the next line reads SysPm.rap after the
+                // requests complete. Its results are never shown in the labels.
+                await GetStatusExec_inverse();   //フォーカスされているステータスページの要求時とは逆の取得を行う
                 data = writeData();
 
                 //  FileSaveへ
@@ -363,8 +364,8 @@ namespace DS60MUApp
                 } catch {
                     cMessageBox.Show(Properties.Resources.ErrMess_FileWriteFale, Properties.Resources.Error);
                 }
-                // ResumeAutoGetStatus calls the Checked handler whether or not the box is ticked.
-                // That handler disables the button and starts the tick for the selected tab, so
+                // ResumeAutoGetStatus calls the Checked handler only when the box is ticked.
+                // That handler disables the button and starts the tick for the selected tab, and
                 // the following check re-enables the button when the box is off.
                 ResumeAutoGetStatus();
                 if (this.CHK_AutoGetStatus.IsChecked == false) {
