@@ -289,6 +289,11 @@ namespace DS60MUApp
                 if (bCancelScan || bFound) break;
             }
 
+            // The stop bits are read at the found station while the search's link setting is still
+            // in force, before the bare SSRW below ends the search. A failed read counts as not
+            // found.
+            if (bFound) bFound = await RDWT_GetStopBits(AntennaPort, iStn);
+
             //設定コマンド送信
             msg = "PCcccc0SSRW"; //ヘッダ部分
             msg += "CKSU" + "\r";
@@ -302,8 +307,6 @@ namespace DS60MUApp
             //パラメータOKの時
             if (bFound)
             {
-                // RDWT_GetStopBits addresses the station stored in wStationAnt0/1, not iStn.
-                await RDWT_GetStopBits(AntennaPort);
                 if (AntennaPort == 0)
                 {
                     // These casts depend on the enum values equalling the raw numbers: data bits
@@ -394,7 +397,7 @@ namespace DS60MUApp
         /// Returns false on an empty collected reply, an echo mismatch or an exception. Otherwise
         /// it returns true, even when the stop-bit code is neither "00" nor "01".
         /// </summary>
-        private static async Task<bool> RDWT_GetStopBits(int antennaPort)
+        private static async Task<bool> RDWT_GetStopBits(int antennaPort, int iStn)
         {
             //戻り値初期化
             var bRet = true;
@@ -404,13 +407,10 @@ namespace DS60MUApp
             var tmout = 200;
             var str_RetData = "";
             var ch_Buff = "";
-            int iStn = 0;
 
             Boolean b_SedEnd;
             int i_RetCode;
 
-            if (antennaPort == 0) iStn = SysPm.rap.wStationAnt0;
-            else if (antennaPort == 1) iStn = SysPm.rap.wStationAnt1;
             try
             {
                 var cmd = "PCcccc0SCRW" + antennaPort + tmout.ToString("X4");
