@@ -56,14 +56,13 @@ namespace DS60MUApp
             {
                 // DatePickerにDateTimeプロパティの日付部分（yyyy/mm/dd）を設定
                 StartDatePicker.SelectedDate = startDate.Value.Date;
-                EndDatePicker.SelectedDate = endDate.Value.Date;
+                EndDatePicker.SelectedDate = UserControl_Log.CeilHour(endDate.Value).Date;
 
                 // コンボボックスにDateTimeプロパティの時刻部分を設定
                 StartTimeComboBox.SelectedIndex = startDate.Value.Hour;
-                // The end combo shows the hour one past the stored end, so an end stored as 16:00
-                // comes back as 17:00; at 23:00 AddHours(1) rolls over to 0:00, so the combo shows
-                // 0:00 while the date picker keeps the original day.
-                var temp = endDate.Value.AddHours(1);
+                // The end is rounded up to the next whole hour, as UserControl_Log shows it, so a
+                // stored 16:00 comes back as 16:00, 14:20 as 15:00 and 23:20 as 0:00 of the next day.
+                var temp = UserControl_Log.CeilHour(endDate.Value);
                 EndTimeComboBox.SelectedIndex = temp.Hour;
             }
             else
@@ -120,16 +119,18 @@ namespace DS60MUApp
                 {
                     // The combo text such as "13:00" parses as a TimeSpan of 13 hours and is added
                     // to midnight of the picked date, giving a whole-hour value.
-                    SysPm.rap.startDateTime = sd.Value.Date + sts;
-                    SysPm.rap.endDateTime = ed.Value.Date + ets;
+                    DateTime start = sd.Value.Date + sts;
+                    DateTime end = ed.Value.Date + ets;
 
-                    // The values are written to SysPm.rap before this check, so an invalid range
-                    // stays stored even though the dialog remains open.
-                    if (SysPm.rap.startDateTime >= SysPm.rap.endDateTime)
+                    // The values are written to SysPm.rap only after this check, so an invalid
+                    // range is never stored while the dialog remains open.
+                    if (start >= end)
                     {
                         MessageBox.Show("開始は終了より前に設定してください。", "");
                         return;
                     }
+                    SysPm.rap.startDateTime = start;
+                    SysPm.rap.endDateTime = end;
                 }
                 else
                 {
