@@ -419,6 +419,26 @@ namespace DS60MUApp
                     Array.Copy(SendData, dt, i_SendLength);
 
                     str_rev = await Access_Controller_Sub(dt);
+
+                    // 応答を確認
+                    if (str_rev.Length > 12)
+                    {
+                        if (str_rev.Substring(11, 2) != "00")
+                        {
+                            b_ComError = true;
+                        }
+                    }
+                    else
+                    {
+                        b_ComError = true;
+                    }
+
+                    if (b_ComError == true)
+                    {
+                        DS60MUComm.Communication.ProgWin.Close();
+                        return;
+                    }
+
                     DS60MUComm.Communication.ProgWin.UpdateLabel(i_NowPacket + 1, i_PacketNum);
 
 
