@@ -150,10 +150,16 @@ namespace DS60MUApp
                 {
                     num = UInt32.MaxValue;
                 }
+                catch (FormatException)
+                {
+                    num = 0;
+                }
             }
 
             string str_Sel = CMB_ConvID.SelectedValue?.ToString() ?? "";
             str_ConvID_before = str_Sel;
+
+            TXT_IDCode.MaxLength = str_Sel == "DEC" ? 10 : str_Sel == "OCT" ? 11 : 8;
 
             if (num != 0)
             {
