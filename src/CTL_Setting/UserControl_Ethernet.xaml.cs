@@ -153,6 +153,13 @@ namespace DS60MUApp.CTL_Setting
         private void TXT_Station_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox textBox = sender as TextBox;
+            // The space key does not raise PreviewTextInput, so non-digits are removed here.
+            if (!IsNumTextAllowed(textBox.Text))
+            {
+                textBox.Text = regex09.Replace(textBox.Text, "");
+                textBox.CaretIndex = textBox.Text.Length;
+                return;
+            }
             if (SysPm.bConnected)
             {
                 string stationText = textBox.Text;
@@ -196,6 +203,13 @@ namespace DS60MUApp.CTL_Setting
         private void TXT_LastStation_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox textBox = sender as TextBox;
+            // The space key does not raise PreviewTextInput, so non-digits are removed here.
+            if (!IsNumTextAllowed(textBox.Text))
+            {
+                textBox.Text = regex09.Replace(textBox.Text, "");
+                textBox.CaretIndex = textBox.Text.Length;
+                return;
+            }
             if (SysPm.bConnected)
             {
                 string stationText = textBox.Text;
@@ -236,6 +250,13 @@ namespace DS60MUApp.CTL_Setting
         private void TXT_Prefix_TextChanged(object sender, TextChangedEventArgs e)
         {
             TextBox textBox = sender as TextBox;
+            // The space key does not raise PreviewTextInput, so non-digits are removed here.
+            if (!IsNumTextAllowed(textBox.Text))
+            {
+                textBox.Text = regex09.Replace(textBox.Text, "");
+                textBox.CaretIndex = textBox.Text.Length;
+                return;
+            }
             if (SysPm.bConnected)
             {
                 string prefixText = textBox.Text;
