@@ -18,6 +18,9 @@ namespace DeviceStandIn
 
         private static readonly (string, string) Ok = ("00", "");
 
+        /// <summary>Internal control paused by MRW0, resumed by MRW1.</summary>
+        public bool Paused { get; private set; }
+
         /// <summary>Answers one PC command: (result code, data).</summary>
         private (string result, string data) Command(string cmd, byte[] frame)
         {
@@ -29,9 +32,11 @@ namespace DeviceStandIn
             {
                 switch (cmd)
                 {
+                    case "MRW":                  // 内部制御の中断(0)/再開(1)
+                        Paused = prm == "0";
+                        return Ok;
                     case "CHK":                  // キープアライブ
                     case "DSC":                  // 切断
-                    case "MRW":                  // 内部制御の中断(0)/再開(1)
                     case "SRW":                  // 検索用の一時的なリーダー通信設定
                     case "RSI":                  // リストア開始(1)/終了(0)
                         return Ok;

@@ -20,7 +20,8 @@ namespace DeviceStandIn
 
         /// <summary>Connection blocks (D0 reads, D1 writes). "0": model name 4 + version 4 (ASCII);
         /// "1": baud (00..05 = 9600..230400), data bits (00 = 7, 01 = 8), parity (00 N, 01 E, 02 O),
-        /// stop bits (00 = 1, 01 = 2), wire, terminator, station; "2": reserved.</summary>
+        /// stop bits (00 = 1, 01 = 2), wire, terminator, station; "2": byte 2 = response method
+        /// (00 automatic, 01 response request), the rest reserved.</summary>
         public readonly Dictionary<string, byte[]> Conn = new Dictionary<string, byte[]>
         {
             ["0"] = "DS101.00".Select(c => (byte)c).ToArray(),
@@ -73,7 +74,9 @@ namespace DeviceStandIn
         }
 
         /// <summary>One inner frame (without CR). Reads answer ack + result at once; writes answer
-        /// the ack now and the result at the next poll; another station's frame gets nothing.</summary>
+        /// the ack now and the result at the next poll; another station's frame gets nothing. A
+        /// reader set to the response-request method (block 2, byte 2 = 01) answers the ack only
+        /// and gives the result when asked with ?71.</summary>
         private string Request(string f)
         {
             int q = f.IndexOf('?');
@@ -97,6 +100,7 @@ namespace DeviceStandIn
             catch (Exception) { result = Line(head + "%" + cmd + Refused); }
             last = result;
             string ack = Line(head + "$");
+            if (Conn["2"][2] == 1) return ack;
             if (cmd == "D1" || cmd == "D3" || cmd == "B1") { pending = result; return ack; }
             return ack + result;
         }

@@ -94,6 +94,32 @@ namespace DS60MUApp.Tests
         }
 
         [Fact]
+        public async Task AReaderAnsweringOnRequestIsAskedForTheResult()
+        {
+            var rw = Rw(0);
+            rw.Conn["2"][2] = 1;                 // response request: the ack only, the result on ?71
+            rw.Op["30"][10] = 7; rw.Op["30"][11] = 0;
+
+            Assert.True(await SysPm.ReadSettingBasic(0));
+            Assert.Equal(7, SysPm.rap.rwRC);
+            Assert.True(await SysPm.GetMaskSetting(0));
+            SysPm.rap.rwOM = EmOM.Cycle; SysPm.rap.rwOV = 2; SysPm.rap.rwOSD = 0; SysPm.rap.rwRC = 3;
+            Assert.True(await Private("RDWT_OperationSettings_WriteBlock3", 0, 1));
+            Assert.Equal("010000000200000000000300", Convert.ToHexString(rw.Op["31"]));
+        }
+
+        [Fact]
+        public async Task AFailedReadResumesTheController()
+        {
+            SysPm.rap.wStationAnt0 = 3;          // no reader at station 3: no reply lines
+
+            Assert.False(await SysPm.ReadSettingBasic(0));
+            Assert.False(DeviceLink.Server.Controller.Paused);
+            Assert.False(await SysPm.GetMaskSetting(0));
+            Assert.False(DeviceLink.Server.Controller.Paused);
+        }
+
+        [Fact]
         public async Task InitializationWritesLeaveTheirValuesInTheReaderBlocks()
         {
             // RDWT_ConnectionSettings_Initialization calls WriteBlock1, which calls
