@@ -1,7 +1,8 @@
 // Stand-in for the RFID reader controller: the in-memory store of its settings and state, with
 // the status replies (STS STAT / STS DYNA) and the log derived from it. Key names and value words
-// are those the tool's own readers and writers use (SysPm.cs, SysPm.2.cs, SysPm.3.cs,
-// REQ_Packet.cs); the STAT/DYNA codes are those its parsers decode (SysPm.10.cs, SysPm.5.cs).
+// are those the tool's own readers and writers use (SysPm.cs, SysPm.PortSettings.cs,
+// SysPm.EthernetOtherAndReaderRead.cs, REQ_Packet.cs); the STAT/DYNA codes are those its parsers
+// decode (SysPm.StatusStat.cs, SysPm.DynamicStatusAndDefaults.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

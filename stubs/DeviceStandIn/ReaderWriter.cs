@@ -1,6 +1,6 @@
 // Stand-in for the UHF reader/writers behind the controller's two antenna ports (reached through
 // CRW) and for the tags answered through raw "::" frames. Written from the tool's callers
-// (SysPm.3/4/5/11/12/13, the reader search window, the EPC read/write, PG, tag access test and
+// (the SysPm reader-writer parts, the reader search window, the EPC read/write, PG, tag access test and
 // tag backup/restore screens, Communication.Comm_Accsess_Ether), not from any product
 // documentation. Every answer is built from the memory held here: the reader's setting blocks,
 // the tag's EPC bank, the memory of the tag on each antenna, the controller's RFID control memory.
