@@ -44,10 +44,10 @@ namespace DS60MUApp
             base.OnStartup(e);
             if(bCleanOpen == true)
             {
-                CallOptionalFeature();
+                ShowCleanOpenNotice();
             }
         }
-        private void CallOptionalFeature()
+        private void ShowCleanOpenNotice()
         {
             cMessageBox.Show("Shiftキーが押されて起動しました！保存パラメータを読まずに起動しました。");
 

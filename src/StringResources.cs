@@ -20,8 +20,8 @@ namespace DS60MUApp
         public string BTN_Clear { get { return "リセット"; } }
         public string BTN_Send { get { return "送信"; } }
         public string LBL_SendCommand { get { return "送信コマンド"; } }
-        public string LBL_TsuusinShoshin { get { return "受信レスポンス"; } }
-        public string LBL_KekYsgKekKai { get { return "結果"; } }
+        public string LBL_ReceiveResponse { get { return "受信レスポンス"; } }
+        public string LBL_Result { get { return "結果"; } }
         public string LBL_DetailData_Ver107 { get { return "詳細データ"; } }
     }
 }

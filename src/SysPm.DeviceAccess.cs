@@ -617,7 +617,7 @@ namespace DS60MUApp
 
             if (SysPm.ap.bAutoConnectFlg)
             {
-                mainWin.page_ConnectMenu.CTL_ConnectDS60MU.CHK_INPUT5.IsChecked = true;
+                mainWin.page_ConnectMenu.CTL_ConnectDS60MU.CHK_AutoConnect.IsChecked = true;
                 SysPm.ap.AutoConnect = AutoConnect;
             }
 

@@ -1072,208 +1072,208 @@ namespace DS60MUApp
         /// </summary>
         public static void InitializePm(ref AppInfo ap, int ConnectInitializeFlg, int AntWithoutBaseFlg)
         {
-            AppInfo sii = new AppInfo();
+            AppInfo apDefault = new AppInfo();
             if (ConnectInitializeFlg != 0)
             {
-                ap.bAutoConnectFlg	= sii.bAutoConnectFlg;	/* 自動接続する／しない */
-                ap.AutoConnect	    = sii.AutoConnect;      /* 自動接続時の接続方法 */
-                ap.LastConnect	    = sii.LastConnect;      /* 最後に接続した時の接続方法 */
-                ap.sComNo232c	    = sii.sComNo232c;       /* COM No232c string@ "COM3" etc */
-                ap.BaudRate232c	    = sii.BaudRate232c;     /* 9600/19200/38400/115200 */
-                ap.DataBits232c	    = sii.DataBits232c;     /* data bits  7/8 */
-                ap.StopBits232c	    = sii.StopBits232c;     /* Stop bits 1/2 */
-                ap.Parity232c	    = sii.Parity232c;       	/* parity flag none,even,odd,mark(1),space(0) */
-                ap.handshake232c    = sii.handshake232c;     	/* handshake 0:0ff 2:rts cts */
-                ap.sComNo422	    = sii.sComNo422;        	/* COM No232c string@ "COM3" etc */
-                ap.BaudRate422	    = sii.BaudRate422;      	/* 9600/19200/38400/115200 */
-                ap.DataBits422	    = sii.DataBits422;      	/* data bits  7/8 */
-                ap.Parity422	    = sii.Parity422;        	/* parity flag none,even,odd,mark(1),space(0) */
-                ap.handshake422	    = sii.handshake422;     	/* handshake 0:0ff 2:rts cts */
-                ap.Station422	    = sii.Station422;       	/* 通信局番 */
-                ap.Wires422	        = sii.Wires422;         	/* 422 ::= two wire 0 / 4 wire 1 */
-                ap.TR422 	        = sii.TR422;            	/* 422 ::= ターミナゼーション OFF 0 / ON 1 */
-                ap.IPv4Address	    = sii.IPv4Address;	    	/* IPｱﾄﾞﾚｽ IPv4 ver */
-                ap.IPv4Port	        = sii.IPv4Port;  	    	/* IPﾎﾟｰﾄ番号 IPv4 ver */
-                ap.IPv6Address	    = sii.IPv6Address;	    	/* IPｱﾄﾞﾚｽ IPv6 ver */
-                ap.IPv6Port	        = sii.IPv6Port;  	    	/* IPﾎﾟｰﾄ番号 IPv6 ver */
+                ap.bAutoConnectFlg	= apDefault.bAutoConnectFlg;	/* 自動接続する／しない */
+                ap.AutoConnect	    = apDefault.AutoConnect;      /* 自動接続時の接続方法 */
+                ap.LastConnect	    = apDefault.LastConnect;      /* 最後に接続した時の接続方法 */
+                ap.sComNo232c	    = apDefault.sComNo232c;       /* COM No232c string@ "COM3" etc */
+                ap.BaudRate232c	    = apDefault.BaudRate232c;     /* 9600/19200/38400/115200 */
+                ap.DataBits232c	    = apDefault.DataBits232c;     /* data bits  7/8 */
+                ap.StopBits232c	    = apDefault.StopBits232c;     /* Stop bits 1/2 */
+                ap.Parity232c	    = apDefault.Parity232c;       	/* parity flag none,even,odd,mark(1),space(0) */
+                ap.handshake232c    = apDefault.handshake232c;     	/* handshake 0:0ff 2:rts cts */
+                ap.sComNo422	    = apDefault.sComNo422;        	/* COM No232c string@ "COM3" etc */
+                ap.BaudRate422	    = apDefault.BaudRate422;      	/* 9600/19200/38400/115200 */
+                ap.DataBits422	    = apDefault.DataBits422;      	/* data bits  7/8 */
+                ap.Parity422	    = apDefault.Parity422;        	/* parity flag none,even,odd,mark(1),space(0) */
+                ap.handshake422	    = apDefault.handshake422;     	/* handshake 0:0ff 2:rts cts */
+                ap.Station422	    = apDefault.Station422;       	/* 通信局番 */
+                ap.Wires422	        = apDefault.Wires422;         	/* 422 ::= two wire 0 / 4 wire 1 */
+                ap.TR422 	        = apDefault.TR422;            	/* 422 ::= ターミナゼーション OFF 0 / ON 1 */
+                ap.IPv4Address	    = apDefault.IPv4Address;	    	/* IPｱﾄﾞﾚｽ IPv4 ver */
+                ap.IPv4Port	        = apDefault.IPv4Port;  	    	/* IPﾎﾟｰﾄ番号 IPv4 ver */
+                ap.IPv6Address	    = apDefault.IPv6Address;	    	/* IPｱﾄﾞﾚｽ IPv6 ver */
+                ap.IPv6Port	        = apDefault.IPv6Port;  	    	/* IPﾎﾟｰﾄ番号 IPv6 ver */
             }
-            ap.wOpeMode	        = sii.wOpeMode;        /* 動作モード */
-            ap.wCMPTIF	        = sii.wCMPTIF;         /* マイクロ波通信I/F */
+            ap.wOpeMode	        = apDefault.wOpeMode;        /* 動作モード */
+            ap.wCMPTIF	        = apDefault.wCMPTIF;         /* マイクロ波通信I/F */
 
             if (AntWithoutBaseFlg != 0)
             {
-                ap.wBaudRate232c	= sii.wBaudRate232c;      	/* 通信速度 9600/19200/38400/115200 */
-                ap.wDataBits232c	= sii.wDataBits232c;      	/* data bits  7/8 */
-                ap.wStopBits232c	= sii.wStopBits232c;      	/* Stop bits 1/2 */
-                ap.wParity232c	    = sii.wParity232c;        	/* parity flag none,even,odd,mark(1),space(0) */
-                ap.wHandshake232c	= sii.wHandshake232c;     	/* handshake 0:0ff 2:rts cts */
-                ap.wStationNo	    = sii.wStationNo;         	/* 通信局番 */
-                ap.wBaudRate422	    = sii.wBaudRate422;       	/* 通信速度 9600/19200/38400/115200 */
-                ap.wDataBits422	    = sii.wDataBits422;       	/* data bits  7/8 */
-                ap.wStopBits422	    = sii.wStopBits422;       	/* Stop bits 1/2 */
-                ap.wParity422	    = sii.wParity422;         	/* parity flag none,even,odd,mark(1),space(0) */
-                ap.wWires422	    = sii.wWires422;          	/* 422 ::= two wire 0 / 4 wire 1 */
-                ap.wTR422 	        = sii.wTR422;             	/* 422 ::= ターミナゼーション OFF 0 / ON 1 */
-                ap.wbIPv4Enable     = sii.wbIPv4Enable;        	/* 有効／無効 */
-                ap.wIPv4Address     = sii.wIPv4Address;		/* IPｱﾄﾞﾚｽ */
-                ap.wIPv4Subnet	    = sii.wIPv4Subnet;		/* ｻﾌﾞﾈｯﾄﾏｽｸ */
-                ap.wIPv4DefaultGateWay = sii.wIPv4DefaultGateWay;		/* ﾃﾞﾌｫﾙﾄｹﾞｰﾄｳｪｲ */
-                ap.wbIPv6Enable	    = sii.wbIPv6Enable;        	/* 有効／無効 IPv6 ver */
-                ap.wbIPv6RAEnable	= sii.wbIPv6RAEnable;    	/* RA有効／無効 */
-                ap.wIPv6Address	    = sii.wIPv6Address;			/* IPｱﾄﾞﾚｽ IPv6 ver */
-                ap.wIPv6PrefixLength= sii.wIPv6PrefixLength;	/* Prefix長 */
-                ap.wIPv6DefaultGateway = sii.wIPv6DefaultGateway;		/* ﾃﾞﾌｫﾙﾄｹﾞｰﾄｳｪｲ */
-                ap.wbIPPort2020	    = sii.wbIPPort2020;      	/* 有効／無効 */
-                ap.wbIPPort2021	    = sii.wbIPPort2021;      	/* 有効／無効 */
+                ap.wBaudRate232c	= apDefault.wBaudRate232c;      	/* 通信速度 9600/19200/38400/115200 */
+                ap.wDataBits232c	= apDefault.wDataBits232c;      	/* data bits  7/8 */
+                ap.wStopBits232c	= apDefault.wStopBits232c;      	/* Stop bits 1/2 */
+                ap.wParity232c	    = apDefault.wParity232c;        	/* parity flag none,even,odd,mark(1),space(0) */
+                ap.wHandshake232c	= apDefault.wHandshake232c;     	/* handshake 0:0ff 2:rts cts */
+                ap.wStationNo	    = apDefault.wStationNo;         	/* 通信局番 */
+                ap.wBaudRate422	    = apDefault.wBaudRate422;       	/* 通信速度 9600/19200/38400/115200 */
+                ap.wDataBits422	    = apDefault.wDataBits422;       	/* data bits  7/8 */
+                ap.wStopBits422	    = apDefault.wStopBits422;       	/* Stop bits 1/2 */
+                ap.wParity422	    = apDefault.wParity422;         	/* parity flag none,even,odd,mark(1),space(0) */
+                ap.wWires422	    = apDefault.wWires422;          	/* 422 ::= two wire 0 / 4 wire 1 */
+                ap.wTR422 	        = apDefault.wTR422;             	/* 422 ::= ターミナゼーション OFF 0 / ON 1 */
+                ap.wbIPv4Enable     = apDefault.wbIPv4Enable;        	/* 有効／無効 */
+                ap.wIPv4Address     = apDefault.wIPv4Address;		/* IPｱﾄﾞﾚｽ */
+                ap.wIPv4Subnet	    = apDefault.wIPv4Subnet;		/* ｻﾌﾞﾈｯﾄﾏｽｸ */
+                ap.wIPv4DefaultGateWay = apDefault.wIPv4DefaultGateWay;		/* ﾃﾞﾌｫﾙﾄｹﾞｰﾄｳｪｲ */
+                ap.wbIPv6Enable	    = apDefault.wbIPv6Enable;        	/* 有効／無効 IPv6 ver */
+                ap.wbIPv6RAEnable	= apDefault.wbIPv6RAEnable;    	/* RA有効／無効 */
+                ap.wIPv6Address	    = apDefault.wIPv6Address;			/* IPｱﾄﾞﾚｽ IPv6 ver */
+                ap.wIPv6PrefixLength= apDefault.wIPv6PrefixLength;	/* Prefix長 */
+                ap.wIPv6DefaultGateway = apDefault.wIPv6DefaultGateway;		/* ﾃﾞﾌｫﾙﾄｹﾞｰﾄｳｪｲ */
+                ap.wbIPPort2020	    = apDefault.wbIPPort2020;      	/* 有効／無効 */
+                ap.wbIPPort2021	    = apDefault.wbIPPort2021;      	/* 有効／無効 */
             }
 
-            ap.wAnt0	        = sii.wAnt0;           /* アンテナ0 */
-            ap.wbExtPwAnt0	    = sii.wbExtPwAnt0;     /* バッテリー給電する／しない */
+            ap.wAnt0	        = apDefault.wAnt0;           /* アンテナ0 */
+            ap.wbExtPwAnt0	    = apDefault.wbExtPwAnt0;     /* バッテリー給電する／しない */
 
             if (AntWithoutBaseFlg != 0)
             {
-                ap.wBaudRateAnt0    = sii.wBaudRateAnt0;   	/* Ant0通信速度 9600/19200/38400/115200 */
-                ap.wDataBitsAnt0	= sii.wDataBitsAnt0;  	/* Ant0data bits  7/8 */
-                ap.wStopBitsAnt0	= sii.wStopBitsAnt0;  	/* Ant0Stop bits 1/2 */
-                ap.wParityAnt0	    = sii.wParityAnt0;    	/* Ant0parity flag none,even,odd,mark(1),space(0) */
-                ap.wStationAnt0	    = sii.wStationAnt0;   	/* Ant0通信局番 */
-                ap.wWires422Ant0	= sii.wWires422Ant0;  	/* Ant0422 ::= two wire 0 / 4 wire 1 */
-                ap.wTRAnt0	        = sii.wTRAnt0;        	/* Ant0422 ::= ターミナゼーション OFF 0 / ON 1 */
-                ap.wResMethAnt0	    = sii.wResMethAnt0;    	/* Ant0応答方式 0=ACK有 1=ACK無 2=Log有 3=Log無 */
+                ap.wBaudRateAnt0    = apDefault.wBaudRateAnt0;   	/* Ant0通信速度 9600/19200/38400/115200 */
+                ap.wDataBitsAnt0	= apDefault.wDataBitsAnt0;  	/* Ant0data bits  7/8 */
+                ap.wStopBitsAnt0	= apDefault.wStopBitsAnt0;  	/* Ant0Stop bits 1/2 */
+                ap.wParityAnt0	    = apDefault.wParityAnt0;    	/* Ant0parity flag none,even,odd,mark(1),space(0) */
+                ap.wStationAnt0	    = apDefault.wStationAnt0;   	/* Ant0通信局番 */
+                ap.wWires422Ant0	= apDefault.wWires422Ant0;  	/* Ant0422 ::= two wire 0 / 4 wire 1 */
+                ap.wTRAnt0	        = apDefault.wTRAnt0;        	/* Ant0422 ::= ターミナゼーション OFF 0 / ON 1 */
+                ap.wResMethAnt0	    = apDefault.wResMethAnt0;    	/* Ant0応答方式 0=ACK有 1=ACK無 2=Log有 3=Log無 */
             }
 
-            ap.wAnt0UHFDCommDIF	= sii.wAnt0UHFDCommDIF;		/* アンテナ0UHFD通信通信方式 */
-            ap.wAnt1	        = sii.wAnt1;           /* アンテナ1 */
-            ap.wbExtPwAnt1	    = sii.wbExtPwAnt1;     /* バッテリー給電する／しない */
+            ap.wAnt0UHFDCommDIF	= apDefault.wAnt0UHFDCommDIF;		/* アンテナ0UHFD通信通信方式 */
+            ap.wAnt1	        = apDefault.wAnt1;           /* アンテナ1 */
+            ap.wbExtPwAnt1	    = apDefault.wbExtPwAnt1;     /* バッテリー給電する／しない */
 
             if (AntWithoutBaseFlg != 0)
             {
-                ap.wBaudRateAnt1    = sii.wBaudRateAnt1;   	/* Ant1通信速度 9600/19200/38400/115200 */
-                ap.wDataBitsAnt1	= sii.wDataBitsAnt1;  	/* Ant1data bits  7/8 */
-                ap.wStopBitsAnt1	= sii.wStopBitsAnt1;  	/* Ant1Stop bits 1/2 */
-                ap.wParityAnt1	    = sii.wParityAnt1;    	/* Ant1parity flag none,even,odd,mark(1),space(0) */
-                ap.wStationAnt1	    = sii.wStationAnt1;   	/* Ant1通信局番 */
-                ap.wWires422Ant1	= sii.wWires422Ant1;  	/* Ant1422 ::= two wire 0 / 4 wire 1 */
-                ap.wTRAnt1	        = sii.wTRAnt1;        	/* Ant1422 ::= ターミナゼーション OFF 0 / ON 1 */
-                ap.wResMethAnt1	    = sii.wResMethAnt1;    	/* Ant1応答方式 0=ACK有 1=ACK無 2=Log有 3=Log無 */
+                ap.wBaudRateAnt1    = apDefault.wBaudRateAnt1;   	/* Ant1通信速度 9600/19200/38400/115200 */
+                ap.wDataBitsAnt1	= apDefault.wDataBitsAnt1;  	/* Ant1data bits  7/8 */
+                ap.wStopBitsAnt1	= apDefault.wStopBitsAnt1;  	/* Ant1Stop bits 1/2 */
+                ap.wParityAnt1	    = apDefault.wParityAnt1;    	/* Ant1parity flag none,even,odd,mark(1),space(0) */
+                ap.wStationAnt1	    = apDefault.wStationAnt1;   	/* Ant1通信局番 */
+                ap.wWires422Ant1	= apDefault.wWires422Ant1;  	/* Ant1422 ::= two wire 0 / 4 wire 1 */
+                ap.wTRAnt1	        = apDefault.wTRAnt1;        	/* Ant1422 ::= ターミナゼーション OFF 0 / ON 1 */
+                ap.wResMethAnt1	    = apDefault.wResMethAnt1;    	/* Ant1応答方式 0=ACK有 1=ACK無 2=Log有 3=Log無 */
             }
 
-            ap.wAnt1UHFDCommDIF	= sii.wAnt1UHFDCommDIF;		/* アンテナ1UHFD通信通信方式 */
-            ap.wAnt0Mode	    = sii.wAnt0Mode;       /* アンテナ0タグ制御モード */
-            ap.wAnt1Mode	    = sii.wAnt1Mode;       /* アンテナ1タグ書込みモード */
-            ap.wComMeth	        = sii.wComMeth;        /* 通信方式 */
-            ap.wRespMeth	    = sii.wRespMeth;       /* 応答方式 */
+            ap.wAnt1UHFDCommDIF	= apDefault.wAnt1UHFDCommDIF;		/* アンテナ1UHFD通信通信方式 */
+            ap.wAnt0Mode	    = apDefault.wAnt0Mode;       /* アンテナ0タグ制御モード */
+            ap.wAnt1Mode	    = apDefault.wAnt1Mode;       /* アンテナ1タグ書込みモード */
+            ap.wComMeth	        = apDefault.wComMeth;        /* 通信方式 */
+            ap.wRespMeth	    = apDefault.wRespMeth;       /* 応答方式 */
 
             if (AntWithoutBaseFlg != 0)
             {
-                ap.wAnt0Addr	    = sii.wAnt0Addr;       /* Ant0分散先_一次局_アドレス */
-                ap.wAnt0OffAddr	    = sii.wAnt0OffAddr;    /* Ant0分散先_一次局折返アドレス */
-                ap.wAnt0Speed	    = sii.wAnt0Speed;      /* Ant0分散先_一次局通信速度 */
-                ap.wAnt1Addr	    = sii.wAnt1Addr;       /* Ant1分散先_一次局_アドレス */
-                ap.wAnt1OffAddr	    = sii.wAnt1OffAddr;    /* Ant1分散先_一次局折返アドレス */
-                ap.wAnt1Speed	    = sii.wAnt1Speed;      /* Ant1分散先_一次局通信速度 */
-                ap.wCommandByteTimeout = sii.wCommandByteTimeout; /* コマンド全体タイムアウト */
-                ap.wbTrg0Active	    = sii.wbTrg0Active;    /* Trig0_F_Zアクティブ/インアクティブ */
-                ap.wbTrg1Active	    = sii.wbTrg1Active;    /* Trig1アクティブ/インアクティブ */
-                ap.wbRunActive	    = sii.wbRunActive;     /* RUNアクティブ/インアクティブ */
-                ap.wbNotifyLogSave	= sii.wbNotifyLogSave; /* 通知ログ保存する/しない */
-                ap.wbWarningLogSave	= sii.wbWarningLogSave;/* 注意ログ保存する/しない */
-                ap.wbErrorLogSave	= sii.wbErrorLogSave;  /* エラーログ保存する/しない */
-                ap.wbPasswordEnabled	= sii.wbPasswordEnabled;  /* パスワード確定部分有効フラグ */
+                ap.wAnt0Addr	    = apDefault.wAnt0Addr;       /* Ant0分散先_一次局_アドレス */
+                ap.wAnt0OffAddr	    = apDefault.wAnt0OffAddr;    /* Ant0分散先_一次局折返アドレス */
+                ap.wAnt0Speed	    = apDefault.wAnt0Speed;      /* Ant0分散先_一次局通信速度 */
+                ap.wAnt1Addr	    = apDefault.wAnt1Addr;       /* Ant1分散先_一次局_アドレス */
+                ap.wAnt1OffAddr	    = apDefault.wAnt1OffAddr;    /* Ant1分散先_一次局折返アドレス */
+                ap.wAnt1Speed	    = apDefault.wAnt1Speed;      /* Ant1分散先_一次局通信速度 */
+                ap.wCommandByteTimeout = apDefault.wCommandByteTimeout; /* コマンド全体タイムアウト */
+                ap.wbTrg0Active	    = apDefault.wbTrg0Active;    /* Trig0_F_Zアクティブ/インアクティブ */
+                ap.wbTrg1Active	    = apDefault.wbTrg1Active;    /* Trig1アクティブ/インアクティブ */
+                ap.wbRunActive	    = apDefault.wbRunActive;     /* RUNアクティブ/インアクティブ */
+                ap.wbNotifyLogSave	= apDefault.wbNotifyLogSave; /* 通知ログ保存する/しない */
+                ap.wbWarningLogSave	= apDefault.wbWarningLogSave;/* 注意ログ保存する/しない */
+                ap.wbErrorLogSave	= apDefault.wbErrorLogSave;  /* エラーログ保存する/しない */
+                ap.wbPasswordEnabled	= apDefault.wbPasswordEnabled;  /* パスワード確定部分有効フラグ */
             }
         }
 
         //AppInfoの内容のチェックを行う
         public static void CkConnectPm(ref AppInfo appif)
         {
-            AppInfo str = new AppInfo();
+            AppInfo apDefault = new AppInfo();
             //変更値念のため
 
 			if (((int)appif.AutoConnect < 0) || ((int)appif.AutoConnect > 5))
 			{
-				appif.AutoConnect = str.AutoConnect;
+				appif.AutoConnect = apDefault.AutoConnect;
 			}
 			if (((int)appif.LastConnect < 0) || ((int)appif.LastConnect > 5))
 			{
-				appif.LastConnect = str.LastConnect;
+				appif.LastConnect = apDefault.LastConnect;
 			}
             if ((appif.DataBits232c != EmDataBits.DataBits7) && (appif.DataBits232c != EmDataBits.DataBits8))
             {
-                appif.DataBits232c = str.DataBits232c;      //Databits7/8=8
+                appif.DataBits232c = apDefault.DataBits232c;      //Databits7/8=8
             }
             if ((appif.Parity232c != System.IO.Ports.Parity.None) &&
                 (appif.Parity232c != System.IO.Ports.Parity.Even) &&
                 (appif.Parity232c != System.IO.Ports.Parity.Odd))
             {
-                appif.Parity232c = str.Parity232c;          //Parity NONE
+                appif.Parity232c = apDefault.Parity232c;          //Parity NONE
             }
             if ((appif.StopBits232c != System.IO.Ports.StopBits.One) &&
                 (appif.StopBits232c != System.IO.Ports.StopBits.Two))
             {
-                appif.StopBits232c = str.StopBits232c;       //1
+                appif.StopBits232c = apDefault.StopBits232c;       //1
             }
             // Baud rates between 9600 and 921600 inclusive are kept, so a non-standard rate in
             // that range passes.
             if (((int)appif.BaudRate232c < 9600) ||
                 ((int)appif.BaudRate232c > 921600))
             {
-                appif.BaudRate232c = str.BaudRate232c;
+                appif.BaudRate232c = apDefault.BaudRate232c;
             }
             // Only no handshake and RTS/CTS are accepted. XOn/XOff falls back to the default.
             if ((appif.handshake232c != System.IO.Ports.Handshake.None) &&
                 (appif.handshake232c != System.IO.Ports.Handshake.RequestToSend))
             {
-                appif.handshake232c = str.handshake232c;    //HandShake Off
+                appif.handshake232c = apDefault.handshake232c;    //HandShake Off
             }
 
             if ((appif.DataBits422 != EmDataBits.DataBits7) && (appif.DataBits422 != EmDataBits.DataBits8))
             {
-                appif.DataBits422 = str.DataBits422;        //Databits7/8=8
+                appif.DataBits422 = apDefault.DataBits422;        //Databits7/8=8
             }
             if ((appif.Parity422 != System.IO.Ports.Parity.None) &&
                 (appif.Parity422 != System.IO.Ports.Parity.Even) &&
                 (appif.Parity422 != System.IO.Ports.Parity.Odd))
             {
-                appif.Parity422 = str.Parity422;            //Parity NONE
+                appif.Parity422 = apDefault.Parity422;            //Parity NONE
             }
             if ((appif.StopBits422 != System.IO.Ports.StopBits.One) &&
                 (appif.StopBits422 != System.IO.Ports.StopBits.Two))
             {
-                appif.StopBits422 = str.StopBits422;	    //1
+                appif.StopBits422 = apDefault.StopBits422;	    //1
             }
             // The RS-422 station number must be from 0 to 15.
             if ((appif.Station422 < 0) ||
                 (appif.Station422 > 15))
             {
-                appif.Station422 = str.Station422;	        //0
+                appif.Station422 = apDefault.Station422;	        //0
             }
             if (((int)appif.BaudRate422 < 9600) ||
                 ((int)appif.BaudRate422 > 921600))
             {
-                appif.BaudRate422 = str.BaudRate422;
+                appif.BaudRate422 = apDefault.BaudRate422;
             }
             if ((appif.handshake422 != System.IO.Ports.Handshake.None) &&
                 (appif.handshake422 != System.IO.Ports.Handshake.RequestToSend))
             {
-                appif.handshake422 = str.handshake422;      //HandShake Off
+                appif.handshake422 = apDefault.handshake422;      //HandShake Off
             }
 
             if ((appif.Wires422 != Em422Wires.TwoWire) && (appif.Wires422 != Em422Wires.FourWire))
             {
-                appif.Wires422 = str.Wires422;              //422 ::= two wire 0 / 4 wire 1
+                appif.Wires422 = apDefault.Wires422;              //422 ::= two wire 0 / 4 wire 1
             }
             if ((appif.TR422 != EmTerminationResistance.NotTerminated) && (appif.TR422 != EmTerminationResistance.Terminated))
             {
-                appif.TR422 = str.TR422;                    //422 ::= ターミナゼーション OFF 0 / ON 1
+                appif.TR422 = apDefault.TR422;                    //422 ::= ターミナゼーション OFF 0 / ON 1
             }
             // Only ports 2020 and 2021 are accepted, for both IPv4 and IPv6.
             if ((appif.IPv4Port != EmEthernetPort.Port2020) && (appif.IPv4Port != EmEthernetPort.Port2021))
             {
-                appif.IPv4Port = str.IPv4Port;              //ﾎﾟｰﾄ番号２０２０／２０２１
+                appif.IPv4Port = apDefault.IPv4Port;              //ﾎﾟｰﾄ番号２０２０／２０２１
             }
             if ((appif.IPv6Port != EmEthernetPort.Port2020) && (appif.IPv6Port != EmEthernetPort.Port2021))
             {
-                appif.IPv6Port = str.IPv6Port;              //ﾎﾟｰﾄ番号２０２０／２０２１
+                appif.IPv6Port = apDefault.IPv6Port;              //ﾎﾟｰﾄ番号２０２０／２０２１
             }
 
         }

@@ -286,7 +286,7 @@ namespace DS60MUApp
         {
             // Auto-connect stores the interface that is currently connected. When no interface is
             // connected, the previously stored choice is kept.
-            if (mainWin.page_ConnectMenu.CTL_ConnectDS60MU.CHK_INPUT5.IsChecked.GetValueOrDefault() == true)
+            if (mainWin.page_ConnectMenu.CTL_ConnectDS60MU.CHK_AutoConnect.IsChecked.GetValueOrDefault() == true)
             {
                 ap.bAutoConnectFlg = true;
                 if (NowIF != EmConnect.Unknown)

@@ -57,11 +57,11 @@ namespace DS60MUApp
 				Communication.Comm_InternalCommandSet(op11, strCommand.Length);
 
 				// 送信処理
-				var sendData1 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
+				var recvData1 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
 				smrw1Pending = true;
 
 				// 異常応答要求コマンドチェック
-				if (sendData1[0] == 0x00 && sendData1.Length == 1)
+				if (recvData1[0] == 0x00 && recvData1.Length == 1)
 				{
 					// A single 0x00 byte is the error reply; Ret is cleared but the following
 					// commands are still sent.
@@ -90,10 +90,10 @@ namespace DS60MUApp
 				Communication.Comm_InternalCommandSet(op1, strCommand.Length);
 
 				// 送信処理
-				var sendData2 = await Communication.Comm_Access_Contoroller(op1, 3000, false);
+				var recvData2 = await Communication.Comm_Access_Contoroller(op1, 3000, false);
 
 				// 受信データを文字列配列で格納
-				var text = sjisEnc.GetString(sendData2, 0, sendData2.Length);
+				var text = sjisEnc.GetString(recvData2, 0, recvData2.Length);
 
 				// 子機から受信したフォーマットバージョンを抽出
 				string protcolVer = text.Substring(11, 1) + text.Substring(12, 1);
@@ -164,7 +164,7 @@ namespace DS60MUApp
 					Communication.Comm_InternalCommandSet(op, strCommand.Length);
 
 					// 送信処理
-					var sendData3 = await Communication.Comm_Access_Contoroller(op, 3000, false);
+					var recvData3 = await Communication.Comm_Access_Contoroller(op, 3000, false);
 
 					switch (protcolVer)
 					{
@@ -191,7 +191,7 @@ namespace DS60MUApp
 					}
 
 					// 応答データを文字列配列で格納
-					text = sjisEnc.GetString(sendData3, 0, sendData3.Length);
+					text = sjisEnc.GetString(recvData3, 0, recvData3.Length);
 					receiveData = text.Substring(17, text.Length - 18 - 5); // 挿入されている改行コードを除去
 					splitData = receiveData.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -269,11 +269,11 @@ namespace DS60MUApp
 				Communication.Comm_InternalCommandSet(op11, strCommand.Length);
 
 				// 送信処理
-				var sendData4 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
+				var recvData4 = await Communication.Comm_Access_Contoroller(op11, 3000, false);
 				smrw1Pending = false;
 
 				// 異常応答要求コマンドチェック
-				if (sendData4[0] == 0x00 && sendData4.Length == 1)
+				if (recvData4[0] == 0x00 && recvData4.Length == 1)
 				{
 					Ret = false;
 				}

@@ -97,7 +97,7 @@ namespace DS60MUApp
             if (SysPm.mainWin != null && SysPm.mainWin.page_ConnectMenu != null)
             {
                 SysPm.mainWin.page_ConnectMenu.TabCTL_ConnectMenu.IsEnabled = false;
-                SysPm.mainWin.page_ConnectMenu.BTN_ShowConnectMenu.IsEnabled = false;
+                SysPm.mainWin.page_ConnectMenu.BTN_ShowMainMenu.IsEnabled = false;
             }
             BTN_Connect.IsEnabled = false;
 
@@ -297,7 +297,7 @@ namespace DS60MUApp
             }
 
             // Auto-connect is applied before the snapshot below, so rap also carries it.
-            if (CHK_INPUT5.IsChecked == true)
+            if (CHK_AutoConnect.IsChecked == true)
             {
                 SysPm.ap.AutoConnect = SysPm.NowIF;
                 SysPm.ap.bAutoConnectFlg = true;     // 自動接続が有効
@@ -361,7 +361,7 @@ namespace DS60MUApp
             if (SysPm.mainWin != null && SysPm.mainWin.page_ConnectMenu != null)
             {
                 SysPm.mainWin.page_ConnectMenu.TabCTL_ConnectMenu.IsEnabled = true;
-                SysPm.mainWin.page_ConnectMenu.BTN_ShowConnectMenu.IsEnabled = true;
+                SysPm.mainWin.page_ConnectMenu.BTN_ShowMainMenu.IsEnabled = true;
             }
             BTN_Connect.IsEnabled = true;
 
@@ -373,7 +373,7 @@ namespace DS60MUApp
         /// The checkbox takes effect immediately, using the link that is current when it is ticked.
         /// With no connection yet, that is whatever NowIF holds at the time.
         /// </summary>
-        private void CHK_INPUT5_Checked(object sender, RoutedEventArgs e)
+        private void CHK_AutoConnect_Checked(object sender, RoutedEventArgs e)
         {
             // 通電時自動接続をすぐに有効に変更
             SysPm.ap.AutoConnect = SysPm.NowIF;
@@ -383,7 +383,7 @@ namespace DS60MUApp
         /// <summary>
         /// Unticking clears both the link and the flag at once.
         /// </summary>
-        private void CHK_INPUT5_Unchecked(object sender, RoutedEventArgs e)
+        private void CHK_AutoConnect_Unchecked(object sender, RoutedEventArgs e)
         {
             // 通電時自動接続をすぐに無効に変更
             SysPm.ap.AutoConnect = EmConnect.None;

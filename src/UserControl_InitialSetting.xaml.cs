@@ -693,7 +693,7 @@ namespace DS60MUApp
             if (SysPm.mainWin.page_ConnectMenu != null)
             {
                 SysPm.mainWin.page_ConnectMenu.Tab_ConnectionStart.IsEnabled = flg;
-                SysPm.mainWin.page_ConnectMenu.BTN_ShowConnectMenu.IsEnabled = flg;
+                SysPm.mainWin.page_ConnectMenu.BTN_ShowMainMenu.IsEnabled = flg;
             }
         }
     }

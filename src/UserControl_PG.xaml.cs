@@ -3160,15 +3160,15 @@ namespace DS60MUApp
                     string str_ANT2 = string.Format("{0:0}", CMB_Antenna.SelectedValue);
                     // 70.ToString() is "70", which gives the same reset telegram as the Clear
                     // button.
-                    string Hnull_liquit = "::" + str_Station_Num.Normalize(NormalizationForm.FormKC) + str_ANT2 + "?" + 70.ToString();
-                    string str_SumChk_to_display = Communication.CalculateSumCheck(Hnull_liquit, 3, Hnull_liquit.Length);
-                    Hnull_liquit = Hnull_liquit + str_SumChk_to_display + "\r";
-                    TXT_SendCommand.Text = Hnull_liquit.Replace("\r", "");
+                    string str_ResetCommand = "::" + str_Station_Num.Normalize(NormalizationForm.FormKC) + str_ANT2 + "?70";
+                    string str_SumChk_to_display = Communication.CalculateSumCheck(str_ResetCommand, 3, str_ResetCommand.Length);
+                    str_ResetCommand = str_ResetCommand + str_SumChk_to_display + "\r";
+                    TXT_SendCommand.Text = str_ResetCommand.Replace("\r", "");
                     TXT_ReceiveResponse.Text = "";
                     TXT_Result.Text = "受信待機中";
                     TXT_Data.Text = "";
                     b_Sending = false;
-                    str_response = await Access_Controller_Sub(Hnull_liquit);
+                    str_response = await Access_Controller_Sub(str_ResetCommand);
                     DisplayResult(str_response);
                     break ;
                 }

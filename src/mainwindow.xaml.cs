@@ -476,11 +476,11 @@ namespace DS60MUApp
             {
                 if (SysPm.ap.bAutoConnectFlg == false)
                 {
-                    page_ConnectMenu.CTL_ConnectDS60MU.CHK_INPUT5.IsChecked = false;
+                    page_ConnectMenu.CTL_ConnectDS60MU.CHK_AutoConnect.IsChecked = false;
                 }
                 else
                 {
-                    page_ConnectMenu.CTL_ConnectDS60MU.CHK_INPUT5.IsChecked = true;
+                    page_ConnectMenu.CTL_ConnectDS60MU.CHK_AutoConnect.IsChecked = true;
                 }
 
                 if ((SysPm.NowIF == EmConnect.None) || (bGotoMainMenu == false))

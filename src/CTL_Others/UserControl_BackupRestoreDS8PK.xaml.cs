@@ -921,7 +921,7 @@ namespace DS60MUApp.CTL_Others
 		/// </summary>
 		private async void BTN_FileSelect_Click(object sender, RoutedEventArgs e)
 		{
-			string b_Selected = "";
+			string str_SelectedFile = "";
 			this.TXT_RS_START.Text = "";
 			this.TXT_RS_SIZE.Text = "";
 			Microsoft.Win32.OpenFileDialog of = new Microsoft.Win32.OpenFileDialog();
@@ -937,17 +937,17 @@ namespace DS60MUApp.CTL_Others
 			}
 			if (of.ShowDialog().GetValueOrDefault())
 			{
-				b_Selected = of.FileName;
-				SysPm.LastSelectDirectory = Path.GetDirectoryName(b_Selected);
+				str_SelectedFile = of.FileName;
+				SysPm.LastSelectDirectory = Path.GetDirectoryName(str_SelectedFile);
 			}
 			else
 			{
 				SysPm.log.WriteLine("D,FileSelect Cancel");
 			}
-			if (!string.IsNullOrEmpty(b_Selected) && File.Exists(b_Selected))
+			if (!string.IsNullOrEmpty(str_SelectedFile) && File.Exists(str_SelectedFile))
 			{
-				this.Last_File_name = b_Selected;
-				this.str_RestoreTagFile = (this.TXT_SelectedFile.Text = b_Selected);
+				this.Last_File_name = str_SelectedFile;
+				this.str_RestoreTagFile = (this.TXT_SelectedFile.Text = str_SelectedFile);
 				// The file is read off the UI thread, and the result fields are shown only after
 				// the await returns to the UI thread.
 				if (await Task.Run<int>(() => this.RestoreDS8PK_Read()) == 0)

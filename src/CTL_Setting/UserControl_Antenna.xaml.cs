@@ -77,7 +77,7 @@ namespace DS60MUApp.CTL_Setting
         /// </summary>
         /// <param name="newValue">設定検索回数</param>
         /// -----------------------------------------------------------
-        void IsSetting0Valid(int newValue)
+        void SetSearchTimes0(int newValue)
         {
             ((ViewModel)DataContext).SearchTimes0 = newValue;
         }
@@ -88,7 +88,7 @@ namespace DS60MUApp.CTL_Setting
         /// </summary>
         /// <param name="newValue">設定検索回数</param>
         /// -----------------------------------------------------------
-        void IsSetting1Valid(int newValue)
+        void SetSearchTimes1(int newValue)
         {
             ((ViewModel)DataContext).SearchTimes1 = newValue;
         }
@@ -164,7 +164,7 @@ namespace DS60MUApp.CTL_Setting
                 // The count rises on any successful search, even if the user declines to adopt the
                 // values.
                 SearchedTimes0++;
-                IsSetting0Valid(SearchedTimes0);
+                SetSearchTimes0(SearchedTimes0);
             }
             else
             {
@@ -234,7 +234,7 @@ namespace DS60MUApp.CTL_Setting
                 }
 
                 SearchedTimes1++;
-                IsSetting1Valid(SearchedTimes1);
+                SetSearchTimes1(SearchedTimes1);
             }
             else
             {
@@ -666,8 +666,8 @@ namespace DS60MUApp.CTL_Setting
             // after a search made on this visit.
             SearchedTimes0 = 0;
             SearchedTimes1 = 0;
-            IsSetting0Valid(SearchedTimes0);
-            IsSetting1Valid(SearchedTimes1);
+            SetSearchTimes0(SearchedTimes0);
+            SetSearchTimes1(SearchedTimes1);
 
             // CheckAntenna reads rap, so it is skipped while the control is not visible.
             if (IsVisible)

@@ -360,12 +360,12 @@ namespace DS60MUApp.CTL_ShowStatus
         // IOランプの色を更新
         private void UpdateLabel(ContentControl label, bool condition)
         {
-            Rectangle Addlabel = controlMappings[label];
+            Rectangle LED = controlMappings[label];
 
             // Inputs and outputs are shown white when on and grey when off, unlike the green of
             // the lamps.
             label.Content = condition ? Properties.Resources.On : Properties.Resources.Off;
-            Addlabel.Fill = condition ? Brushes.White : Brushes.Gray;
+            LED.Fill = condition ? Brushes.White : Brushes.Gray;
         }
 
         // ラベルの中に点が並んでしまう対応

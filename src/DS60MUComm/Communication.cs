@@ -86,7 +86,7 @@ namespace DS60MUComm
         }
         public static bool bInputPassword = false;
         private static bool b_30Dcommand = false;
-        private static bool ｂKeepAliveRecive = false;
+        private static bool bKeepAliveRecive = false;
 
 
         public int PendingLineCountNormal => _lineQueueNormal.Count;
@@ -514,7 +514,7 @@ namespace DS60MUComm
             }
             return receive;
         }
-        private static async Task SleepIfSecondChangedAsync()
+        private static async Task SleepIfIntervalElapsedAsync()
         {
             currentTime = DateTime.Now;
 
@@ -543,7 +543,7 @@ namespace DS60MUComm
             {
                 result = null;
                 hasLines = false;
-                await SleepIfSecondChangedAsync();
+                await SleepIfIntervalElapsedAsync();
                 
                 var queue = mode == 1 ? _lineQueuePrefix : _lineQueueNormal;
                 
@@ -2169,7 +2169,7 @@ namespace DS60MUComm
         }
         private static async Task Comm_Access_Contoroller_Error()
         {
-            if (keepAliveTaskCount == 0 || ｂKeepAliveRecive == true)
+            if (keepAliveTaskCount == 0 || bKeepAliveRecive == true)
             {
                 return;
             }
@@ -2214,7 +2214,7 @@ namespace DS60MUComm
                     {
                         b_30Dcommand_bk = b_30Dcommand;
 
-                        ｂKeepAliveRecive = true;
+                        bKeepAliveRecive = true;
 
                         RetString = await Com_KeepAlive_Sub(SendKeepAlive);
 
@@ -2223,7 +2223,7 @@ namespace DS60MUComm
                             if (b_30Dcommand_bk)
                             {
                                 var BKAreceive = await RecieveWait(9000);
-                                ｂKeepAliveRecive = false;
+                                bKeepAliveRecive = false;
                                 if (BKAreceive != null && InternalCommResponseCheck(BKAreceive))
                                 {
                                     RetString = Encoding.GetEncoding("shift_jis").GetString(BKAreceive);
