@@ -156,7 +156,7 @@ namespace DS60MUApp
         /// </summary>
         LightON = 1,
         LightBlink,
-        LowPower, /* #16 Upd */
+        LowPower,
         LightOFF = 0,
     }
     public enum EmAT0

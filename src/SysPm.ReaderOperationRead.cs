@@ -129,7 +129,7 @@ namespace DS60MUApp
                         Communication.Comm_InternalCommandSet(SendCommand3, SendCmd2.Length);
                         var p = await Communication.Comm_Access_Contoroller(SendCommand3, 3000, false);
                         var responseCmd2 = enc.GetString(p);
-                        // Strips the 17-character header and 23 trailing characters before
+                        // Strips the 17-character header and 6 trailing characters before
                         // splitting the reply into lines.
                         responseCmd2 = responseCmd2.Substring(17, responseCmd2.Length - 18 - 5);
                         var commandSC = responseCmd2.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -591,7 +591,7 @@ namespace DS60MUApp
                 var recmd = enc.GetString(p);
 
                 string head2 = recmd.Substring(11, 2);
-                // Strips the 17-character header and 23 trailing characters. This method sends a
+                // Strips the 17-character header and 6 trailing characters. This method sends a
                 // single request and does not poll.
                 recmd = recmd.Substring(17, recmd.Length - 18 - 5);
                 var commandSC = recmd.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries);

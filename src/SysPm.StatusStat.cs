@@ -557,8 +557,9 @@ namespace DS60MUApp
             strAuthMain = GetDataFromKey("CHGP0OF", strResult);
             try
             {
-                // The offset is hexadecimal text with an optional leading minus sign. For example,
-                // "-1A" has its sign removed, parses to 26 and is stored as -26.
+                // The offset is a sign character ('+' or '-', as Com_AntCompatiWrite writes it)
+                // followed by hex digits. For example, "-001A" has its sign removed, parses to 26
+                // and is stored as -26.
                 bool bNegative = false;
                 // A null value throws here and is caught below. wAnt0OffAddr then keeps its
                 // previous value.
