@@ -691,8 +691,8 @@ namespace DS60MUApp
 
         public static void Pm2UI_AntBase(UserControl_StandardSettings UCL_AntBase)
         {
-            // Any nonzero operation mode shows as Standard; only 0 shows as Compatibility.
-            if (SysPm.ap.wOpeMode != 0)
+            // Any operation mode other than Compatibility shows as Standard.
+            if (SysPm.ap.wOpeMode != EmOpeMode.CompatibilityMode)
             {
                 // Set only on a change, so the selection-changed handler is not raised for
                 // nothing.

@@ -316,8 +316,8 @@ namespace DS60MUApp
                             s = s + "　局番" + SysPm.ap.wStationNo.ToString("X");
                             s = s + "　" + ((int)(SysPm.ap.wBaudRate422)).ToString() + "bps";
                             s = s + "　" + ((int)(SysPm.ap.wWires422)).ToString() + "線式";
-                            // A wTR422 of 0 shows as none, and any other value as present.
-                            s = s + "　終端抵抗" + ((int)(SysPm.ap.wTR422) == 0 ? "なし" : "あり");
+                            // NotTerminated shows as none, and any other value as present.
+                            s = s + "　終端抵抗" + (SysPm.ap.wTR422 == EmTerminationResistance.NotTerminated ? "なし" : "あり");
                             WizardEnd.ResultRS422.Content = s;
                         }
                         break;

@@ -549,7 +549,7 @@ namespace DS60MUApp
                                                 // int.Parse throws on a counter that is not a
                                                 // number. In file loading, that exception is caught
                                                 // by Log_File_Load's catch.
-                                                ii_Count = (int)(int.Parse(str_Count));
+                                                ii_Count = int.Parse(str_Count);
                                             }
                                             break;
                                         case "COMMAND":

@@ -182,7 +182,7 @@ namespace DS60MUApp
             // Must finish before the check below, because it fills wComMeth and wRespMeth.
             await GetResponseMethod(); //set 3rd & 4th byte data to SysPm.rap.wRespMeth
 
-            if (SysPm.rap.wComMeth != 0 || SysPm.rap.wRespMeth != 0)
+            if (SysPm.rap.wComMeth != EmComMeth.OnDemandExecutionMethod || SysPm.rap.wRespMeth != EmResponseMethod.AutoResponseMethod)
             { // WITH RESPONSE || 周期通信である場合
                 IsAntennaAvailable = false;
                 All_EnabledChange(false);
@@ -2020,7 +2020,7 @@ namespace DS60MUApp
             if (STK_WriteData4C22.Visibility == Visibility.Visible)
             {
                 string str_Conv = CMB_ConvWriteData4C22.SelectedValue?.ToString() ?? "";
-                string str_TXT = (TXT_WriteData4C22.Text == null ? "" : TXT_WriteData4C22.Text.ToString());
+                string str_TXT = (TXT_WriteData4C22.Text == null ? "" : TXT_WriteData4C22.Text);
                 uint int_TXT = 0;
 
                 if (!string.IsNullOrEmpty(TXT_WriteData4C22.Text))

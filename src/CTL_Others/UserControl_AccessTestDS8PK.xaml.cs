@@ -137,8 +137,8 @@ namespace DS60MUApp.CTL_Others
 			}
 
 			// Both branches below set LBL_ModeErr again, so its final state comes from this block.
-			// The test is usable only when both methods are 0, which matches Update_BTN_Send.
-			if ((SysPm.rap.wComMeth != 0) || (SysPm.rap.wRespMeth != 0))
+			// The test is usable only on demand with automatic response, which matches Update_BTN_Send.
+			if ((SysPm.rap.wComMeth != EmComMeth.OnDemandExecutionMethod) || (SysPm.rap.wRespMeth != EmResponseMethod.AutoResponseMethod))
 			{
 				LBL_ModeErr.Visibility = Visibility.Collapsed;
 				// The notice appears only when the control is on screen, so calls made while it is
@@ -361,7 +361,7 @@ namespace DS60MUApp.CTL_Others
 
 				if (flg1 & flg2 & IsCOMBO5Valid)
 				{
-					if ((SysPm.rap.wComMeth == 0) && (SysPm.rap.wRespMeth == 0))
+					if ((SysPm.rap.wComMeth == EmComMeth.OnDemandExecutionMethod) && (SysPm.rap.wRespMeth == EmResponseMethod.AutoResponseMethod))
 					{
 						BTN_Send.IsEnabled = true;
 						BTN_Clear.IsEnabled = true;
@@ -551,8 +551,8 @@ namespace DS60MUApp.CTL_Others
 		#region Start_Add
 		private bool ParametersValidate()
 		{
-			int val71 = Convert.ToInt32(TXT71.Text.ToString(), 16);
-			int val72 = int.Parse(TXT72.Text.ToString());
+			int val71 = Convert.ToInt32(TXT71.Text, 16);
+			int val72 = int.Parse(TXT72.Text);
 
 			// Start plus length may not exceed 7552, so the last address read is at most 7551. For
 			// example, start 1D00 (7424) with length 128 passes, but length 129 fails.

@@ -177,9 +177,9 @@ namespace DS60MUApp.CTL_Others
                     TXT_AntennaMode.Text = Properties.Resources.MicrowaveUHFCombinedCommunication;
                     break;
             }
-            // When either of these settings is non-zero, the method returns before Send is enabled
-            // or disabled, so the button keeps its earlier state.
-            if (SysPm.rap.wComMeth != 0 || SysPm.rap.wRespMeth != 0)
+            // When either setting is not on demand or automatic response, the method returns before
+            // Send is enabled or disabled, so the button keeps its earlier state.
+            if (SysPm.rap.wComMeth != EmComMeth.OnDemandExecutionMethod || SysPm.rap.wRespMeth != EmResponseMethod.AutoResponseMethod)
             {
                 LBL_ModeErr.Visibility = System.Windows.Visibility.Collapsed;
                 if (this.IsVisible) cMessageBox.Show(Properties.Resources.IfResponseRequested3, Properties.Resources.Notification, cMessageBoxButton.OK);

@@ -132,7 +132,7 @@ namespace DS60MUApp.CTL_Setting
                                         "\r" +
                                         "サーチ結果" +
                                         "\r" +
-                                        "　　" + ((int)SysPm.rap.sResMethAnt0 == 0 ? "オートレスポンス方式" : "レスポンス要求方式") +
+                                        "　　" + (SysPm.rap.sResMethAnt0 == EmResponseMethod.AutoResponseMethod ? "オートレスポンス方式" : "レスポンス要求方式") +
                                         "\r" +
                                         "　　通信速度：" + ((int)SysPm.rap.sBaudRateAnt0).ToString() + "bps" +
                                         "\r" +
@@ -207,7 +207,7 @@ namespace DS60MUApp.CTL_Setting
                                         "\r" +
                                         "サーチ結果" +
                                         "\r" +
-                                        "　　" + ((int)SysPm.rap.sResMethAnt1 == 0 ? "オートレスポンス方式" : "レスポンス要求方式") +
+                                        "　　" + (SysPm.rap.sResMethAnt1 == EmResponseMethod.AutoResponseMethod ? "オートレスポンス方式" : "レスポンス要求方式") +
                                         "\r" +
                                         "　　通信速度：" + ((int)SysPm.rap.sBaudRateAnt1).ToString() + "bps" +
                                         "\r" +

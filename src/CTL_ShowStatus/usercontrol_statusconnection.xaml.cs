@@ -72,7 +72,7 @@ namespace DS60MUApp.CTL_ShowStatus
                 SysPm.UI4Connect(false);
 
             sw.Stop();
-            long lngt = (long)sw.ElapsedMilliseconds;
+            long lngt = sw.ElapsedMilliseconds;
             // Budget so the next poll starts about a second after this one began: 950 minus the
             // poll time, minus 60 more. A 200 ms poll gives 950 - 200 - 60 = 690 ms of delay. A
             // poll over 890 ms leaves zero or less, so there is no delay.

@@ -107,8 +107,7 @@ namespace DS60MUComm
         {
             // Scales now/max onto the 0..1000 bar range, e.g. now 3, max 8 gives 3*1000/8 = 375. A
             // max of zero throws, and now above about 2.1 million overflows the multiplication.
-            int k = ((int)now) * 1000 / max;
-            Pg_Status.Value = k;
+            Pg_Status.Value = now * 1000 / max;
         }
 
         //　上段部分のコメント
