@@ -133,9 +133,8 @@ namespace DS60MUApp
 				string expectedHeader = "::" + stationNo.ToString("X") + antennaPort.ToString("X") + "$";
 				expectedHeader += Communication.CalculateSumCheck(expectedHeader, 3, expectedHeader.Length);
 
-				// Split with RemoveEmptyEntries never yields null elements, so the null
-				// comparisons only matter through indexing. A reply holding only the header takes
-				// the status query branch.
+				// Split with RemoveEmptyEntries drops empty lines, so a reply holding only the header
+				// has one line and takes the status query branch.
 				if (splitData[0] == expectedHeader && splitData.Length > 1)
 				{
 					// Takes 18 characters starting at offset 19 of the second line; only the first
