@@ -108,8 +108,9 @@ namespace DS60MUApp.CTL_Setting
                 return;
 
             // The search window writes its findings into SysPm.rap. The current rap is saved here
-            // and restored at the end of the method whatever the outcome, so a search never leaves
-            // rap changed. Only the values the user adopts survive, and they are held in ap.
+            // and put back only when nothing is found. Found values stay in rap, where the
+            // initialise button's ControllerWrite reads them; the values the user adopts are also
+            // copied into ap.
             AppInfo tmp_ap = new AppInfo();
             SysPm.PmDeepCopy(SysPm.rap, ref tmp_ap);
             WindowsCommunicationSettingSearch winCmSchUHF = new WindowsCommunicationSettingSearch {
@@ -169,10 +170,8 @@ namespace DS60MUApp.CTL_Setting
             else
             {
                 cMessageBox.Show("通信設定が見つかりませんでした。");
+                SysPm.PmDeepCopy(tmp_ap, ref SysPm.rap);
             }
-
-            // The saved rap is put back on both the found and not-found paths.
-            SysPm.PmDeepCopy(tmp_ap, ref SysPm.rap);
         }
 
         /// -----------------------------------------------------------
@@ -238,11 +237,10 @@ namespace DS60MUApp.CTL_Setting
             }
             else
             {
+                // The saved rap is put back only here, the same as for port 0.
                 cMessageBox.Show("通信設定が見つかりませんでした。");
+                SysPm.PmDeepCopy(tmp_ap, ref SysPm.rap);
             }
-
-            // The saved rap is put back on both paths, the same as for port 0.
-            SysPm.PmDeepCopy(tmp_ap, ref SysPm.rap);
         }
 
         /// -----------------------------------------------------------
@@ -910,8 +908,8 @@ namespace DS60MUApp.CTL_Setting
                     SysPm.UIDisableMain();
 
                     SysPm.log.WriteLine("E, The UHF_ANT0 settings were written to both controller and antenna after pressing the write button.");
-                    // ControllerWrite sends rap, not ap. These are the search results that were
-                    // restored in the search handler.
+                    // ControllerWrite sends rap, not ap. These are the search results that the
+                    // search handler kept in rap.
                     if (await ControllerWrite() == 1)
                     {
                         //コントローラーの通信切断だった場合はコネクションを完全切断する
