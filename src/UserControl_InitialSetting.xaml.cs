@@ -522,11 +522,12 @@ namespace DS60MUApp
                     // Each write runs only while every earlier write returned 0, so the first
                     // failure stops the rest. The date is written first.
                     int iret = 0;
-                    // The date write does not set bWriteToDeviceInit. A date-only run therefore
-                    // ends in the incomplete branch below.
+                    // The date write also marks the data as written, so a date-only run can
+                    // complete.
                     if (WizardEnd.CkBxDate.IsChecked == true)
                     {
                         iret = await WizardDates.DateTimeWrite(false);
+                        SysPm.bWriteToDeviceInit = true;
                     }
 
                     // Each successful settings write marks the data as written and asks for a
@@ -571,7 +572,7 @@ namespace DS60MUApp
                         SysPm.bWriteToDeviceInit = true;
                         SysPm.SetReqDeviceRebootStatus(true);
                     }
-                    // Completion requires at least one settings write and no nonzero result. The
+                    // Completion requires at least one write and no nonzero result. The
                     // device is then rebooted and the wizard returns to Start on the
                     // connection-start tab.
                     if(SysPm.bWriteToDeviceInit && iret == 0)
